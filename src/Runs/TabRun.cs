@@ -1,0 +1,120 @@
+using Pro.Common.Components.Reversibility;
+using Pro.Common.Utility;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using UndoActionTypes = Pro.Text.Reversibility.UndoActionTypes;
+
+namespace Pro.Text.Runs
+{
+    /// <summary>
+    /// A run made only of tab characters. The tabs are stored as a count instead of as text.
+    /// </summary>
+    [DebuggerDisplay("Tabs ({TabCount})")]
+    public class TabRun : RunBase
+    {
+        private const char TabCharacter = '\t';
+
+        private int _tabCount;
+
+        private int? _hashCode;
+
+        public override RunType RunType
+        {
+            get { return RunType.Tab; }
+        }
+
+        public override int Length
+        {
+            get { return TabCount; }
+        }
+
+        protected internal override string PlainText
+        {
+            get { return new string(TabCharacter, TabCount); }
+        }
+
+        public override bool IsEmpty
+        {
+            // A zero or negative count counts as empty.
+            get { return _tabCount <= 0; }
+        }
+
+        public int TabCount
+        {
+            get { return _tabCount; }
+            set
+            {
+                _tabCount = value;
+
+                OnRunChanged();
+            }
+        }
+
+
+        public TabRun(int tabCount, RunSettings settings)
+            : base(settings)
+        {
+            _tabCount = tabCount;
+        }
+
+        protected internal override void Clear()
+        {
+            TabCount = 0;
+        }
+
+        protected internal override bool CanMerge(RunBase otherRun)
+        {
+            return otherRun is TabRun;
+        }
+
+        protected internal override void MergeFrom(RunBase otherRun)
+        {
+            TabCount += ((TabRun)otherRun).TabCount;
+        }
+
+        protected internal override bool CanSplit(int characterIndex)
+        {
+            // An index equal to TabCount is allowed, in which case the split leaves this run
+            // empty.
+            return characterIndex <= TabCount;
+        }
+
+        /// <summary>
+        /// The new run takes the first characterIndex tabs, and this run keeps the rest.
+        /// </summary>
+        protected internal override RunBase Split(int characterIndex)
+        {
+            TabCount -= characterIndex;
+
+            return new TabRun(characterIndex, Settings.Clone());
+        }
+
+        /// <summary>
+        /// Every tab is the same, so only the count matters and the index is not used.
+        /// </summary>
+        protected internal override void RemoveCharacter(int characterIndex)
+        {
+            TabCount--;
+        }
+
+        public override int GetHashCode()
+        {
+            // The hash is worked out once and then cached. It is not recomputed after the tab
+            // count changes.
+            if (!_hashCode.HasValue)
+                _hashCode = HashCodeHelper.GenerateHashCode(base.GetHashCode(), _tabCount);
+
+            return _hashCode.Value;
+        }
+
+        protected override bool OnEquals(RunBase other)
+        {
+            return _tabCount == ((TabRun)other)._tabCount;
+        }
+
+        public override RunBase Clone()
+        {
+            return new TabRun(TabCount, Settings.Clone());
+        }
+    }
+}
