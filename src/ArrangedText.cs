@@ -110,7 +110,7 @@ namespace Pro.Text
             }
         }
 
-        public bool StopOnOverflow => OverflowMode != OverflowMode.DontStop;
+        public bool StopOnOverflow => OverflowMode != OverflowMode.Continue;
 
         public bool DidOverflow
         {
@@ -189,7 +189,7 @@ namespace Pro.Text
             set
             {
                 EnsureUnfrozen();
-                if (_document != value)
+                if (!ReferenceEquals(_document, value))
                 {
                     if (_document != null)
                         _document.DocumentChanged -= OnDocumentChanged;
@@ -258,7 +258,7 @@ namespace Pro.Text
         private Rect<double>? _marginClipBounds;
         private bool _clipToMargins;
         private bool _renderAnnotations;
-        private RenderingStrategy _renderingStrategy = RenderingStrategy.Default;
+        private RenderingStrategy _renderingStrategy = RenderingStrategy.Auto;
 
         private bool _arrangeValid;
         private Line[] _lines;
@@ -366,7 +366,8 @@ namespace Pro.Text
             RenderMode renderMode,
             bool renderTextShadow)
         {
-            if (range == Range.All)
+            var isAllRange = range == Range.All;
+            if (isAllRange)
                 range = new Range(0, int.MaxValue);
 
             EnsureArranged();
@@ -440,7 +441,7 @@ namespace Pro.Text
             {
                 case RenderingStrategy.Cached:
                     // The cached path renders everything; any partial range or render mode throws.
-                    if (range != Range.All || renderMode != RenderMode.Normal)
+                    if (!isAllRange || renderMode != RenderMode.Normal)
                         throw new NotImplementedException("Never wrote range and render mode handling for the cached render path because cached path wasn't used");
                     DoCacheRender(dcToUse, overrideFillBrush, overrideStrokeBrush);
                     break;
@@ -495,7 +496,7 @@ namespace Pro.Text
         {
             switch (RenderingStrategy)
             {
-                case RenderingStrategy.Default:
+                case RenderingStrategy.Auto:
                     return GuessRenderingStrategy();
                 case RenderingStrategy.Cached:
                 case RenderingStrategy.Immediate:
@@ -1471,7 +1472,7 @@ namespace Pro.Text
                 lineLeft = indent;
 
                 // Empty line overflow handler.
-                if (!characters.Any() && !_didOverflow && StopOnOverflow && layoutPosition.Y > maxSize.Y)
+                if (!characters.Any() && !_didOverflow && StopOnOverflow && layoutPosition.Y > maxSize.Y + startingPos.Y)
                 {
                     _didOverflow = true;
                     _overflowCharacterIndex = line.IndexOffset;
@@ -1593,7 +1594,7 @@ namespace Pro.Text
                     // Overflow is detected per character as soon as the line bottom exceeds the
                     // height. The method returns at once, so nothing from this character onward is
                     // laid out.
-                    if (!isYInfinite && !_didOverflow && StopOnOverflow && layoutPosition.Y + lineHeight > maxSize.Y)
+                    if (!isYInfinite && !_didOverflow && StopOnOverflow && layoutPosition.Y + lineHeight > maxSize.Y + startingPos.Y)
                     {
                         _didOverflow = true;
                         _overflowCharacterIndex = character.Index;
@@ -1647,7 +1648,7 @@ namespace Pro.Text
                 {
                     var nextPos = paragraphSettings.TabStops.FindNextStopPosition(layoutPosition.X, out var stopType, allowDefault);
                     var fullAdvance = nextPos - layoutPosition.X;
-                    if (stopType != TabStopType.Default)
+                    if (stopType != TabStopType.Left)
                         nextPos = layoutPosition.X;
                     var posAdvance = nextPos - layoutPosition.X;
                     var shapedChar = new ShapedCharacter(0, (uint)i, 0,
@@ -1671,7 +1672,7 @@ namespace Pro.Text
 
                 // Undoes the full advance for aligned stops, so the text after the tab is first
                 // laid out from the tab's position and shifted later.
-                if (tabChar != null && tabChar.TabStopType != TabStopType.Default)
+                if (tabChar != null && tabChar.TabStopType != TabStopType.Left)
                     layoutPosition.X -= tabChar.TabAdvance;
             }
 
@@ -1681,7 +1682,7 @@ namespace Pro.Text
             // centred group 40 wide moves the group by 80.
             void tabLast()
             {
-                if (tabChar != null && tabChar.TabStopType != TabStopType.Default)
+                if (tabChar != null && tabChar.TabStopType != TabStopType.Left)
                     if (tabGroup.Any())
                     {
                         var originalWidth = GetCharactersWidth(tabGroup, runSettings.CharacterSpacing);
@@ -1875,9 +1876,13 @@ namespace Pro.Text
                             // paragraph as not part of a list for numbering.
                             if (paragraphSettings.IsPartOfList && paragraphSettings.ListIndex < document.ListSettingsCollection.Count)
                             {
-                                // Switching to a different list restarts all level counters.
+                                // Switching to a different list restarts all level counters and
+                                // the last level.
                                 if (lastList != paragraphSettings.ListIndex)
+                                {
                                     levelCounter.Clear();
+                                    lastLevel = -1;
+                                }
 
                                 var list = document.ListSettingsCollection[paragraphSettings.ListIndex];
                                 var currentLevel = paragraphSettings.LevelIndex;
@@ -2041,7 +2046,7 @@ namespace Pro.Text
                     // Transforms that replace line returns join paragraphs onto one line with a
                     // delimiter instead of committing the line. Only the last paragraph commits
                     // normally.
-                    if (transformsLineReturns && paragraph != document.Last())
+                    if (transformsLineReturns && !ReferenceEquals(paragraph, document.Last()))
                     {
                         // No delimiter is inserted when a paragraph contributed no text;
                         // hasDelimited is cleared only when text is placed, so empty paragraphs do

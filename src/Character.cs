@@ -1,7 +1,4 @@
-using Pro.Common;
 using Pro.Common.Mathematics;
-using Pro.Common.Rendering;
-using Pro.Common.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -41,11 +41,11 @@ namespace Pro.Text
 		public override Color PrimaryColor => StartColor;
 		
 		/// <summary>
-		/// Translucent when either end has any transparency, while transparent needs only one end
+		/// Translucent when either end has any transparency, while transparent needs both ends
 		/// to be fully clear, so a fill can be both.
 		/// </summary>
 		public override bool IsTranslucent => (StartColor.A < 255) || (EndColor.A < 255);
-		public override bool IsTransparent => (StartColor.A == 0) || (EndColor.A == 0);
+		public override bool IsTransparent => (StartColor.A == 0) && (EndColor.A == 0);
 		
 		public Color StartColor { get; }
 		public Color EndColor { get; }

@@ -271,12 +271,14 @@ namespace Pro.Text
 		/// <returns>A deep-clone of this <see cref="LevelSettings"/> object.</returns>
 		public LevelSettings Clone() => new LevelSettings
 		{
-			Follow              = _follow,
-			BulletType          = _bulletType,
-			IsBullet            = _isBullet,
-			NumberingScheme     = _numberingScheme,
-			NumberingFormat     = _numberingFormat,
-			StartNumber         = _startNumber,
+			_follow             = _follow,
+			_bulletType         = _bulletType,
+			_isBullet           = _isBullet,
+			_numberingScheme    = _numberingScheme,
+			_prefix             = _prefix,
+			_suffix             = _suffix,
+			_numberingFormat    = _numberingFormat,
+			_startNumber        = _startNumber,
 		};
 
 		#endregion

@@ -162,10 +162,6 @@ namespace Pro.Text
 		{
 			// decide which end-point should be used
 			Character end = isHard ? _lastSoftCharacter : _lastHardCharacter;
-			// don't draw if we are ending on whitespace
-			if (_lastHardCharacter.IsWhitespace)
-				return;
-
 			// The first character's offset and thickness stand for the whole segment. The split
 			// test in HandleCharacter keeps every character in a segment at the same offset and
 			// thickness.
@@ -179,8 +175,9 @@ namespace Pro.Text
 			var point0 = new Vector2<double>(start.Position.X                      , y)                   .ComponentwiseQuotient(currentScalar);
 			var point1 = new Vector2<double>(end.Position.X + end.CharInfo.Advance.X, y)                   .ComponentwiseQuotient(currentScalar);
 			
-			// render the line
-			_drawLine?.Invoke(new Pen(_lineBrush, GetThickness(start) / currentScalar.Y), point0, point1);
+			// render the line, unless it ends on whitespace; the fields are reset either way
+			if (!_lastHardCharacter.IsWhitespace)
+				_drawLine?.Invoke(new Pen(_lineBrush, GetThickness(start) / currentScalar.Y), point0, point1);
 
 			// reset fields
 			_lineBrush          = default;

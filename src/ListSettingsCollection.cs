@@ -120,8 +120,9 @@ namespace Pro.Text
 		{
 			var clone = new ListSettingsCollection();
 			// Items go straight into the inner collection rather than through AddList, so no undo
-			// entry is recorded and the clone does not subscribe to their changes.
+			// entry is recorded; the clone still subscribes to their changes, as AddList does.
 			clone.Collection.AddRange(this.CloneItems(), false);
+			clone.Collection.ForEach(s => s.ListSettingsChanged += clone.OnListSettingsChanged);
 			return clone;
 		}
 

@@ -215,7 +215,7 @@ namespace Pro.Text
 		/// </summary>
 		public int GetRunIndex(RunBase run)
 		{
-			return _runs.FindIndex(r => r == run);
+			return _runs.FindIndex(r => ReferenceEquals(r, run));
 		}
 
 

@@ -1,4 +1,3 @@
-using Pro.Common;
 using Pro.Common.Components;
 using Pro.Common.Components.Reversibility;
 using Pro.Common.Mathematics;

@@ -1,5 +1,3 @@
-using Pro.Common.Graphics.Structures;
-using Pro.Common.Management;
 using Pro.Common.Mathematics;
 using Pro.Common.Strings;
 using System;

@@ -1,5 +1,4 @@
 using Pro.Localization;
-using Pro.Common;
 using Pro.Common.Components;
 using Pro.Common.Collections;
 using Pro.Common.Components.Reversibility;
@@ -88,6 +87,7 @@ namespace Pro.Text
 
 				if (_settings != null)
 				{
+					Settings.UndoStack = UndoStack;
 					Settings.SettingsChanged += OnDocumentChanged;
 				}
 
@@ -704,13 +704,6 @@ namespace Pro.Text
 			{
 				ParagraphSettings clonedParagraphSettings = other._paragraphs[i].Settings.Clone();
 				
-				// When inserting into an empty paragraph, that paragraph takes on the formatting
-				// of the first source paragraph instead of keeping its own.
-				if (i == 0 && currentParagraph != null && !currentParagraphHasText)
-				{
-					currentParagraph.AssignSettings(clonedParagraphSettings);
-				}
-
 				// A source list index refers to the source's list collection. It is remapped to an
 				// equal entry already in this document, or to a newly added clone, so the
 				// paragraph keeps the same list formatting.
@@ -729,12 +722,18 @@ namespace Pro.Text
 					}
 				}
 
+				// When inserting into an empty paragraph, that paragraph takes on the formatting
+				// of the first source paragraph instead of keeping its own.
+				if (i == 0 && currentParagraph != null && !currentParagraphHasText)
+				{
+					currentParagraph.AssignSettings(clonedParagraphSettings);
+				}
+
 				foreach (RunBase run in other._paragraphs[i])
 				{
-					// Each source run is passed with its own settings. InsertRun then clones those
-					// settings for the inserted run, so this document's later edits do not share
-					// settings objects with the source.
-					returnIndex = InsertRun(returnIndex, _ => run, run.Settings);
+					// Each source run is inserted as a copy with cloned settings, so this document's
+					// later edits do not reach the source.
+					returnIndex = InsertRun(returnIndex, _ => run.Clone(), run.Settings);
 				}
 
 				// A paragraph break is added between source paragraphs only. The settings of the
@@ -1779,8 +1778,9 @@ namespace Pro.Text
 			StartChange();
 
 			// Each source paragraph object itself is inserted into this document, not a copy. When
-			// prepending, each paragraph is inserted at index 0 in turn.
-			other.ForEach(p => InsertParagraph(prepend ? 0 : _paragraphs.Count, p));
+			// prepending, the paragraphs go in from index 0 on, keeping their order.
+			int index = prepend ? 0 : _paragraphs.Count;
+			other.ForEach(p => InsertParagraph(index++, p));
 
 			FinishChange();
 			UndoStack?.EndCommit(canMerge: true);
@@ -2247,7 +2247,7 @@ namespace Pro.Text
 		/// </returns>
 		private int GetParagraphIndex(Paragraph paragraph)
 		{
-			return _paragraphs.FindIndex(p => p == paragraph);
+			return _paragraphs.FindIndex(p => ReferenceEquals(p, paragraph));
 		}
 		#endregion
 

@@ -142,7 +142,8 @@ namespace Pro.Text
 
         protected override void ResetRunSettings()
         {
-            _run.AssignSettings(Constants.DefaultRunSettings);
+            _runSettings = Constants.DefaultRunSettings.Clone();
+            _font = _runSettings.Font;
         }
 
         protected override void PopSettings()

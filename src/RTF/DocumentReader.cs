@@ -208,7 +208,7 @@ namespace Pro.Text.RTF
                         break;
 
                     case TokenType.FontIndex:
-                        var fontToken = (Font)token;
+                        var fontToken = (Tokens.Font)token;
                         var font = _fontTable.GetFontData(fontToken.FontIndex);
                         SwitchFont(font.Name);
 
@@ -269,9 +269,9 @@ namespace Pro.Text.RTF
                             case Tokens.LineSpacingMode.SpacingMode.Absolute:
                                 // In absolute mode, a negative value is passed on as an exact
                                 // spacing and a non-negative value is passed on as relative. The
-                                // value is not negated, so the sign reaches the callback.
+                                // value is negated, so the callback gets the exact line height.
                                 if (lineSpacing < 0)
-                                    ChangeLineSpacing(LineSpacingMode.Absolute, lineSpacing);
+                                    ChangeLineSpacing(LineSpacingMode.Absolute, -lineSpacing);
                                 else
                                     ChangeLineSpacing(LineSpacingMode.Relative, lineSpacing);
                                 break;
@@ -353,7 +353,7 @@ namespace Pro.Text.RTF
                         break;
 
                     case TokenType.Shadow:
-                        var shadow = (Shadow)token;
+                        var shadow = (Tokens.Shadow)token;
 
                         if (shadow.IsActive)
                             StartShadow();
@@ -426,7 +426,7 @@ namespace Pro.Text.RTF
                         break;
 
                     case TokenType.TabStop:
-                        var tabToken = (TabStop)token;
+                        var tabToken = (Tokens.TabStop)token;
                         AddTabStop(tabToken.Position);
                         break;
 
@@ -436,7 +436,7 @@ namespace Pro.Text.RTF
                         // An aligned tab stop kind only applies to a tab stop position that
                         // directly follows it. That position is consumed here so that it is not
                         // also added as a left tab stop.
-                        if (nextToken is TabStop nextTabStopToken)
+                        if (nextToken is Tokens.TabStop nextTabStopToken)
                         {
                             var position = nextTabStopToken.Position;
                             var type = token.TokenType switch
@@ -575,7 +575,7 @@ namespace Pro.Text.RTF
                     switch (token.TokenType)
                     {
                         case TokenType.FontIndex:
-                            var fontToken = (Font)token;
+                            var fontToken = (Tokens.Font)token;
                             fontIndex = fontToken.FontIndex;
                             break;
 
@@ -893,7 +893,7 @@ namespace Pro.Text.RTF
                 case LevelNumberType.NumberType.LowercaseLetter:
                     return NumberingScheme.LowercaseLetter;
                 case LevelNumberType.NumberType.UppercaseRussianAlphabet:
-                    return NumberingScheme.UppercaseRomanNumeral;
+                    return NumberingScheme.UppercaseRussianAlphabet;
                 case LevelNumberType.NumberType.LowercaseRussianAlphabet:
                     return NumberingScheme.LowercaseRussianAlphabet;
                 case LevelNumberType.NumberType.UppercaseGreekNumerals:

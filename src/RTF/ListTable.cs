@@ -102,9 +102,8 @@ namespace Pro.Text.RTF
                 case NumberingScheme.UppercaseLetter:
                     return LevelNumberType.NumberType.UppercaseLetter;
 
-                // This case maps to UppercaseLetter, not to a lowercase value.
                 case NumberingScheme.LowercaseLetter:
-                    return LevelNumberType.NumberType.UppercaseLetter;
+                    return LevelNumberType.NumberType.LowercaseLetter;
 
                 case NumberingScheme.LowercaseRussianAlphabet:
                     return LevelNumberType.NumberType.LowercaseRussianAlphabet;

@@ -269,6 +269,10 @@ namespace Pro.Text.RTF
 						}
 						break;
 					case '\t':
+						if (hasText() && isControl)
+							addToken(out _);
+						else if (hasText())
+							addText();
 						group.Tokens.Add(new TabCharacter());
 						break;
 					default:

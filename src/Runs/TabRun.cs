@@ -44,6 +44,7 @@ namespace Pro.Text.Runs
             get { return _tabCount; }
             set
             {
+                UndoStack?.Commit(new TaggedUndoAction<UndoActionTypes>(UndoActionTypes.Text), this, nameof(TabCount), _tabCount, value);
                 _tabCount = value;
 
                 OnRunChanged();
@@ -80,13 +81,14 @@ namespace Pro.Text.Runs
         }
 
         /// <summary>
-        /// The new run takes the first characterIndex tabs, and this run keeps the rest.
+        /// This run keeps the first characterIndex tabs, and the new run takes the rest.
         /// </summary>
         protected internal override RunBase Split(int characterIndex)
         {
-            TabCount -= characterIndex;
+            var rest = new TabRun(TabCount - characterIndex, Settings.Clone());
+            TabCount = characterIndex;
 
-            return new TabRun(characterIndex, Settings.Clone());
+            return rest;
         }
 
         /// <summary>
