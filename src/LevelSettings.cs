@@ -354,9 +354,10 @@ namespace Pro.Text
 				// Every alternative in the regex is a key of this map, so the lookup cannot miss.
 				BulletType = BulletLookupMap[match.Groups[1].Value];
 			}
-			else
+			else if (IsBullet)
 			{
-				// Falls back to Dash when the format contains no known bullet symbol.
+				// A bullet level falls back to Dash when the format contains no known bullet
+				// symbol; a numbered level keeps its bullet type.
 				BulletType = BulletType.Dash;
 			}
 			_updateInProgress = false;

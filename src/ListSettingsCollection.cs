@@ -95,7 +95,7 @@ namespace Pro.Text
 		public void RemoveList(ListSettings settings)
 		{
 			settings.ListSettingsChanged -= OnListSettingsChanged;
-			Collection.Remove(settings);
+			Collection.RemoveAt(Collection.FindIndex(s => ReferenceEquals(s, settings)));
 			OnCollectionChanged();
 		}
 

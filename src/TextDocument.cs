@@ -159,6 +159,7 @@ namespace Pro.Text
 					_listSettingsCollection = value;
 					if (_listSettingsCollection != null)
 					{
+						_listSettingsCollection.UndoStack = UndoStack;
 						_listSettingsCollection.ListSettingsChanged += OnListSettingsChanged;
 					}
 				}

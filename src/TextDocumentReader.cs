@@ -74,9 +74,10 @@ namespace Pro.Text
             // n-1.
             var level = _document.ListSettingsCollection[listIndex].Levels.AddLevel();
             level.Follow = follow;
-            level.IsBullet = isBullet;
             level.StartNumber = startNumber;
+            // The scheme comes first, since setting it puts the level into numbered mode.
             level.NumberingScheme = numberingScheme;
+            level.IsBullet = isBullet;
             level.NumberingFormat = numberingFormat;
         }
 
@@ -408,6 +409,7 @@ namespace Pro.Text
         {
             // Each tab becomes its own run with a count of 1. It also counts as use, so
             // EndParagraph will not add an empty text run.
+            _runSettings.Font = _font;
             _paragraph.AddRun(new TabRun(1, _runSettings.Clone()));
             _isRunUsed = true;
         }

@@ -72,7 +72,7 @@ namespace Pro.Text.RTF
             if (!allowIndexZero && _colors.Empty())
                 LoadDefaultColor();
 
-            var index = _colors.IndexOf(color);
+            var index = _colors.IndexOf(color, allowIndexZero ? 0 : 1);
 
             return index >= (allowIndexZero ? 0 : 1) ? index : AddColor(color);
         }

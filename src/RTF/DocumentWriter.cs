@@ -106,8 +106,8 @@ namespace Pro.Text.RTF
 				root.Tokens.Add(listOverrideTable);
 			}
 
-			// \uc0 also stands between the tables and the body: text straight after a closing
-			// brace would be read with the space that the token writer puts before it.
+			// \uc0 also stands before the body, whose characters outside ASCII have no fallback
+			// character either.
 			root.Tokens.Add(new UnicodeCharacterPlaceholder { CharacterCount = 0 });
 			root.Tokens.AddRange(_body);
 

@@ -47,9 +47,9 @@ namespace Pro.Text.RTF
 
 				if (token.IsText)
 				{
-					// No space is added at the start of a group, because a null previous token
-					// counts as text.
-					if (!(lastToken?.IsText ?? true))
+					// Only a control word is followed by a space; none is added at the start of a
+					// group or after a group or delimiter, where the reader would keep it as text.
+					if (lastToken is TokenBase && !lastToken.IsText)
 					{
 						builder.Append(" ");
 					}

@@ -45,6 +45,18 @@ namespace Pro.Text.Tests
 		}
 
 		[Fact]
+		public void NumberedFormatKeepsALevelNumbered()
+		{
+			var level = new LevelSettings { BulletType = BulletType.Circle };
+			level.IsBullet = false;
+
+			level.NumberingFormat = "{0}.";
+
+			Assert.False(level.IsBullet);
+			Assert.Equal("1.", level.GetFlatText(0));
+		}
+
+		[Fact]
 		public void CloneOfABulletLevelThatKeepsANumberingSchemeEqualsItsOriginal()
 		{
 			var level = new LevelSettings { NumberingScheme = NumberingScheme.UppercaseLetter, Prefix = "<", Suffix = ">" };
@@ -93,6 +105,18 @@ namespace Pro.Text.Tests
 
 			lists.UndoStack.Redo();
 			Assert.Same(added, Assert.Single(lists));
+		}
+
+		[Fact]
+		public void UndoRemovesTheListItAddedAndNotAnEqualOne()
+		{
+			var lists = new ListSettingsCollection { UndoStack = new UndoStack() };
+			ListSettings first = lists.AddList(ListPreset.Dash);
+			lists.AddList(ListPreset.Dash);
+
+			lists.UndoStack.Undo();
+
+			Assert.Same(first, Assert.Single(lists));
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Pro.Text.Tests
 		[Fact]
 		public void TokensAreReadAndWrittenBack()
 		{
-			const string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0\fs24 Plain {\b bold}\tab end\par}";
+			const string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0\fs24 Plain {\b bold}, then\tab end\par}";
 
 			Assert.Equal(rtf, TokenWriter.WriteDocument(TokenReader.Parse(rtf)));
 		}
