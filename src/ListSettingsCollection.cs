@@ -95,7 +95,11 @@ namespace Pro.Text
 		public void RemoveList(ListSettings settings)
 		{
 			settings.ListSettingsChanged -= OnListSettingsChanged;
-			Collection.RemoveAt(Collection.FindIndex(s => ReferenceEquals(s, settings)));
+			// The list itself is removed, not the first one equal to it; a list not held is
+			// ignored, as Remove does.
+			var index = Collection.FindIndex(s => ReferenceEquals(s, settings));
+			if (index >= 0)
+				Collection.RemoveAt(index);
 			OnCollectionChanged();
 		}
 
