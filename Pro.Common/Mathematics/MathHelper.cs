@@ -1,5 +1,3 @@
-using System;
-
 namespace Pro.Common.Mathematics
 {
 	/// <summary>
@@ -11,11 +9,11 @@ namespace Pro.Common.Mathematics
 		/// Limits <paramref name="value"/> to the range from <paramref name="min"/> to
 		/// <paramref name="max"/>. When max is below min, max wins.
 		/// </summary>
-		public static int Clamp(int value, int min, int max) => Math.Min(Math.Max(value, min), max);
+		public static int Clamp(int value, int min, int max) => value.Clamp(min, max);
 
 		/// <summary>
 		/// Gets the absolute value.
 		/// </summary>
-		public static double Abs(double value) => Math.Abs(value);
+		public static double Abs(double value) => value.Abs();
 	}
 }
