@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using Pro.Common.Collections;
 using Pro.Text.RTF;
@@ -67,7 +68,13 @@ namespace Pro.Text
                     // The bullet size is written in absolute terms. For example, a scalar of 0.5
                     // with a first-run size of 24 gives 12. The reader turns this back into a
                     // ratio.
-                    SetListTextSettings(bulletColor, paragraphSettings.BulletScalar * p[0].Settings.CharacterSize, levelSettins.GetFlatText(document.IndexOf(p)));
+                    // The number counts the earlier paragraphs of this list at this level since
+                    // the last paragraph of the list at a lower level.
+                    var number = document.TakeWhile(q => !ReferenceEquals(q, p)).Reverse()
+                        .Where(q => q.Settings.IsPartOfList && q.Settings.ListIndex == listIndex)
+                        .TakeWhile(q => q.Settings.LevelIndex >= level)
+                        .Count(q => q.Settings.LevelIndex == level);
+                    SetListTextSettings(bulletColor, paragraphSettings.BulletScalar * p[0].Settings.CharacterSize, levelSettins.GetFlatText(number));
                 }
                 SetLeftIndent(paragraphSettings.LeftIndent);
                 SetFirstLineIndent(paragraphSettings.FirstLineIndent);

@@ -77,7 +77,6 @@ namespace Pro.Text.RTF
         private void ParseGroup(Group rootGroup, Encoding encoding, IEnumerable<Group> ignoredGroups, bool macRTF, int placeholderCount = 1)
         {
             var skipToken = false;
-            var paragraphStarted = false;
 
             var encodedCharacters = new List<byte>();
             void parseEncodedCharacters()
@@ -288,10 +287,10 @@ namespace Pro.Text.RTF
                         var listToken = (ListIndex)token;
                         var listIndex = listToken.Index;
 
-                        // List index 0 clears the list. Other indices must have been loaded from
-                        // the list override table, otherwise the dictionary lookup throws.
-                        if (listIndex > 0)
-                            ChangeList(_listOverrideTableLookup[listIndex]);
+                        // List index 0 clears the list, and so does an index that the list
+                        // override table did not load, such as that of a declined list.
+                        if (listIndex > 0 && _listOverrideTableLookup.TryGetValue(listIndex, out var list))
+                            ChangeList(list);
                         else
                             ResetList();
                         break;
@@ -323,15 +322,12 @@ namespace Pro.Text.RTF
                         }
                         break;
 
-                    // Each paragraph break closes the open paragraph, if any, and starts a new
-                    // one. The final EndParagraph after the loop closes the last paragraph even
-                    // when no break was seen.
+                    // Each paragraph break closes the open paragraph and starts a new one; the
+                    // document's first paragraph is open from the start. The final EndParagraph
+                    // after the loop closes the last paragraph even when no break was seen.
                     case TokenType.ParagraphBreak:
-                        if (paragraphStarted)
-                            EndParagraph();
-
+                        EndParagraph();
                         StartParagraph();
-                        paragraphStarted = true;
                         break;
 
                     case TokenType.ParagraphReset:
@@ -738,7 +734,8 @@ namespace Pro.Text.RTF
 
         /// <summary>
         /// Lists are parsed first to fill the list ID lookup, which each override then maps from
-        /// its index to a list. An override whose list ID was never added makes the lookup throw.
+        /// its index to a list. An override whose list ID was never added, because its list was
+        /// declined, is not recorded.
         /// </summary>
         private void ParseListTable(Group listGroup, Group listOverrideGroup, bool macRTF)
         {
@@ -749,8 +746,8 @@ namespace Pro.Text.RTF
             {
                 var listID = listOverride.Tokens.FirstOrDefaultOf<ListID>();
                 var listIndex = listOverride.Tokens.FirstOrDefaultOf<ListIndex>();
-                if (listID != null && listIndex != null)
-                    _listOverrideTableLookup.Add(listIndex.Index, _listTableLookup[listID.ID]);
+                if (listID != null && listIndex != null && _listTableLookup.TryGetValue(listID.ID, out var list))
+                    _listOverrideTableLookup.Add(listIndex.Index, list);
             }
         }
 

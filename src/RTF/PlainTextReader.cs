@@ -35,6 +35,11 @@ namespace Pro.Text.RTF
 			_text += text;
 		}
 
+		protected override void InsertTab()
+		{
+			_text += "\t";
+		}
+
 		/// <summary>
 		/// Every paragraph start, including the first one, adds a CRLF, so the output can begin
 		/// with a line break.
