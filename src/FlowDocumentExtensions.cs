@@ -67,9 +67,9 @@ namespace Pro.Text
                                         var textRangeEnd = textRangeStart.GetPositionAtOffset((cachedRangeEnd - cachedRangeStart) + 1);
                                         textRanges.Add(new TextRange(textRangeStart, textRangeEnd));
                                     }
-                                    // Only runs found in the text advance the search position;
-                                    // runs not found leave it unchanged.
-                                    subtextOffset += subtext.Length;
+                                    // Only runs found in the text advance the search position,
+                                    // to the end of the find; runs not found leave it unchanged.
+                                    subtextOffset = textIndex - offset + subtext.Length;
                                 }
                             }
                             context = context.GetNextContextPosition(LogicalDirection.Forward);

@@ -37,7 +37,7 @@ namespace Pro.Text
             return (from font in fontGroup.Fonts where font.Info.IsBold && font.Info.IsItalic orderby Math.Abs(font.Info.Weight.ToOpenTypeWeight() - FontWeights.Bold.ToOpenTypeWeight()) select font).FirstOrDefault();
         }
 
-        public static bool IsBoldAvailable(this FontInfo info) => info.GetFontGroup().IsBoldAvailable();
+        public static bool IsBoldAvailable(this FontInfo info) => info.GetFontGroup()?.IsBoldAvailable() == true;
         public static bool IsBoldAvailable(this FontGroup group)
         {
             var weights = group.Fonts.Select(f => f.Info.Weight);
@@ -46,21 +46,22 @@ namespace Pro.Text
             return weights.Any(f => f < FontWeights.SemiBold) && weights.Any(f => f >= FontWeights.SemiBold);
         }
 
-        public static bool IsItalicAvailable(this FontInfo info) => info.GetFontGroup().IsItalicAvailable();
+        public static bool IsItalicAvailable(this FontInfo info) => info.GetFontGroup()?.IsItalicAvailable() == true;
         public static bool IsItalicAvailable(this FontGroup group) => group.Fonts.Any(f => f.Info.IsItalic);
 
         public static FontInfo ToggleBold(this FontInfo currentFontInfo)
         {
-            // Under unit tests no typeface library is used; the passed FontInfo is changed in
-            // place and returned.
-            if (UnitTestDetector.IsInUnitTest)
+            // Under unit tests no typeface library is used, and a font that is in no group (one
+            // that is not installed) has no face to switch to; the passed FontInfo is then
+            // changed in place and returned.
+            var fontGroup = UnitTestDetector.IsInUnitTest ? null : currentFontInfo.GetFontGroup();
+            if (fontGroup == null)
             {
-                //  If a bold font is not available, simply set the weight of the font for the test.
+                //  If a bold font is not available, simply set the weight of the font.
                 currentFontInfo.Weight = (currentFontInfo.IsBold) ? FontWeights.Normal : FontWeights.Bold;
                 return currentFontInfo;
             }
 
-            var fontGroup = currentFontInfo.GetFontGroup();
             var isBold = currentFontInfo.IsBold;
             var isItalic = currentFontInfo.IsItalic;
             //  If the font isn't available, then light = not bold, heavy = bold, same = italic or not italic.
@@ -72,14 +73,14 @@ namespace Pro.Text
 
         public static FontInfo ToggleItalic(this FontInfo currentFontInfo)
         {
-            if (UnitTestDetector.IsInUnitTest)
+            var fontGroup = UnitTestDetector.IsInUnitTest ? null : currentFontInfo.GetFontGroup();
+            if (fontGroup == null)
             {
-                //  If an italic font is not available, simply set IsItalic to true for the test.
+                //  If an italic font is not available, simply toggle IsItalic.
                 currentFontInfo.IsItalic = !currentFontInfo.IsItalic;
                 return currentFontInfo;
             }
 
-            var fontGroup = currentFontInfo.GetFontGroup();
             var isBold = currentFontInfo.IsBold;
             var isItalic = currentFontInfo.IsItalic;
             // Same fallback order as ToggleBold, with the italic flag toggled.

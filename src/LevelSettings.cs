@@ -127,8 +127,10 @@ namespace Pro.Text
 				SetValue(nameof(IsBullet), ref _isBullet, value,
 					(o, n) =>
 					{
-						UndoStack?.Commit(new TaggedUndoAction<UndoActionTypes>(UndoActionTypes.ListBullet), this, nameof(IsBullet), o, n, null, null, false);
+						UndoStack?.BeginCommit(new TaggedUndoAction<UndoActionTypes>(UndoActionTypes.ListBullet));
 						UpdateNumberingFormat();
+						UndoStack?.Commit(this, nameof(IsBullet), o, n);
+						UndoStack?.EndCommit();
 					}
 				);
 			}

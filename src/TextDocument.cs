@@ -730,19 +730,18 @@ namespace Pro.Text
 					currentParagraph.AssignSettings(clonedParagraphSettings);
 				}
 
+				// A paragraph break goes before each source paragraph but the first, with that
+				// paragraph's own settings after its list index has been remapped.
+				if (i > 0)
+				{
+					returnIndex = InsertParagraph(returnIndex, clonedParagraphSettings);
+				}
+
 				foreach (RunBase run in other._paragraphs[i])
 				{
 					// Each source run is inserted as a copy with cloned settings, so this document's
 					// later edits do not reach the source.
 					returnIndex = InsertRun(returnIndex, _ => run.Clone(), run.Settings);
-				}
-
-				// A paragraph break is added between source paragraphs only. The settings of the
-				// next paragraph come from the current source paragraph, after its list index has
-				// been remapped.
-				if (i + 1 < other._paragraphs.Count)
-				{
-					returnIndex = InsertParagraph(returnIndex, clonedParagraphSettings);
 				}
 			}
 

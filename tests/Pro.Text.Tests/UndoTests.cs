@@ -65,5 +65,32 @@ namespace Pro.Text.Tests
 
 			Assert.Equal(TabStopType.Left, stop.Type);
 		}
+
+		[Fact]
+		public void ChangeAfterAnUndoDoesNotMergeIntoTheUncoveredStep()
+		{
+			var stop = new TabStop(100) { UndoStack = new UndoStack() };
+
+			stop.Type = TabStopType.Center;
+			stop.Position = 150;
+			stop.UndoStack.Undo();
+			stop.Type = TabStopType.Decimal;
+			stop.UndoStack.Undo();
+
+			Assert.Equal((TabStopType.Center, 100.0), (stop.Type, stop.Position));
+		}
+
+		[Fact]
+		public void BulletSwitchIsUndoneAndRedoneAsOneStep()
+		{
+			var level = new LevelSettings { UndoStack = new UndoStack() };
+
+			level.IsBullet = false;
+			level.UndoStack.Undo();
+			Assert.Equal((true, "-", "", ""), (level.IsBullet, level.NumberingFormat, level.Prefix, level.Suffix));
+
+			level.UndoStack.Redo();
+			Assert.Equal((false, "{0}"), (level.IsBullet, level.NumberingFormat));
+		}
 	}
 }

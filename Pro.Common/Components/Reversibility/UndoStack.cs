@@ -18,7 +18,8 @@ namespace Pro.Common.Components.Reversibility
 	/// <para/>
 	/// While a step is replayed, the setters and methods it calls commit again; those commits, and
 	/// their BeginCommit and EndCommit calls, are ignored. A new step, or a change merged into the
-	/// top step, discards the steps that could be redone.
+	/// top step, discards the steps that could be redone. The step on top after an undo or a redo
+	/// takes no more merges.
 	/// </summary>
 	public class UndoStack
 	{
@@ -35,6 +36,11 @@ namespace Pro.Common.Components.Reversibility
 		/// The top step while it is still open, see the autoFinalize parameter of Commit.
 		/// </summary>
 		private Step _openStep;
+
+		/// <summary>
+		/// The step that an undo or a redo left on top, which takes no more merges.
+		/// </summary>
+		private Step _replayedTop;
 
 		private bool _isReplaying;
 
@@ -79,7 +85,7 @@ namespace Pro.Common.Components.Reversibility
 				return;
 
 			var top = _undoSteps.Count > 0 ? _undoSteps.Peek() : null;
-			if (canMerge && top != null && top.CanMerge && Equals(top.Action, group.Action))
+			if (canMerge && top != null && top != _replayedTop && top.CanMerge && Equals(top.Action, group.Action))
 			{
 				top.Changes.AddRange(group.Changes);
 			}
@@ -170,6 +176,7 @@ namespace Pro.Common.Components.Reversibility
 					step.Changes[i].Undo();
 			});
 			_redoSteps.Push(step);
+			_replayedTop = _undoSteps.Count > 0 ? _undoSteps.Peek() : null;
 		}
 
 		/// <summary>
@@ -185,6 +192,7 @@ namespace Pro.Common.Components.Reversibility
 			_openStep = null;
 			Replay(() => step.Changes.ForEach(c => c.Redo()));
 			_undoSteps.Push(step);
+			_replayedTop = step;
 		}
 
 		private void Replay(Action replay)
@@ -212,7 +220,7 @@ namespace Pro.Common.Components.Reversibility
 			}
 
 			var top = _undoSteps.Count > 0 ? _undoSteps.Peek() : null;
-			if (top != null && Equals(top.Action, action) && (mergeIfTopActionMatches || top == _openStep || action?.IsDistinct == false))
+			if (top != null && top != _replayedTop && Equals(top.Action, action) && (mergeIfTopActionMatches || top == _openStep || action?.IsDistinct == false))
 			{
 				top.Merge(change);
 			}
