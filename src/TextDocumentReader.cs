@@ -50,6 +50,9 @@ namespace Pro.Text
             // The stack is cleared because a reader instance can be reused, and leftover groups
             // from an earlier document would otherwise pop into this one.
             _runSettingsStack.Clear();
+            // The bullet scalar's sizes are reset for the same reason, since only later paragraph
+            // starts reset them.
+            ResetBulletScalarParameters();
             // The font is tracked apart from _runSettings and only written back on insert or push.
             // Bold, italic and font switches therefore change this object only.
             _font = RunSettings.DefaultFont;

@@ -30,11 +30,12 @@ namespace Pro.Text.RTF
         /// </summary>
         protected void ParseData(Group rootGroup)
         {
-            // The font and color tables are cleared so that a reader can be reused. The list
-            // lookups are not cleared, so reusing a reader with a repeated list ID would make Add
-            // throw.
+            // The font and color tables and the list lookups are cleared so that a reader can be
+            // reused.
             _fontTable.Clear();
             _colorTable.Clear();
+            _listTableLookup.Clear();
+            _listOverrideTableLookup.Clear();
 
             var fontGroup = rootGroup.Tokens.FirstOrDefaultOf<Group>(g => g.GroupType == TokenType.FontTable);
             var colorGroup = rootGroup.Tokens.FirstOrDefaultOf<Group>(g => g.GroupType == TokenType.ColorTable);
