@@ -88,20 +88,13 @@ namespace Pro.Text
         //color: Black
         private Color _color = Colors.Black;
         private bool _byWord;
-        /// <summary>
-        /// The hash is computed once and cached. A property changed after the first GetHashCode
-        /// call does not update it, so a bar used as a key should not be mutated.
-        /// </summary>
-        private int? _hashCode;
 
         /// <summary>
-        /// Returns a hash code that corresponds to this exact bar instance.
+        /// Returns a hash code of the bar's current type, style, colour and ByWord.
         /// </summary>
         public override int GetHashCode()
         {
-            if (!_hashCode.HasValue)
-                _hashCode = HashCodeHelper.GenerateHashCode(_type, _style, _color, _byWord);
-            return _hashCode.Value;
+            return HashCodeHelper.GenerateHashCode(_type, _style, _color, _byWord);
         }
 
         /// <summary>
@@ -109,8 +102,7 @@ namespace Pro.Text
         /// </summary>
         public override bool Equals(object obj)
         {
-            // Two bars are equal when type, style, colour and ByWord match. UndoStack and the
-            // cached hash are ignored.
+            // Two bars are equal when type, style, colour and ByWord match. UndoStack is ignored.
             return obj is Bar && Equals(obj as Bar);
         }
 
@@ -119,7 +111,7 @@ namespace Pro.Text
         /// </summary>
         public bool Equals(Bar other)
         {
-            return _type == other._type && _style == other._style && _color == other._color && _byWord == other._byWord;
+            return !(other is null) && _type == other._type && _style == other._style && _color == other._color && _byWord == other._byWord;
         }
 
         /// <summary>

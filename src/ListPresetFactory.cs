@@ -100,6 +100,11 @@ namespace Pro.Text
             if (presetData == null)
                 return -1;
 
+            // A preset of the other mode scores 0, which leaves it out, so a numbered level never
+            // matches a bullet preset through the default scheme, prefix and suffix they share.
+            if (settings.IsBullet != presetData.IsBullet)
+                return 0;
+
             var score = 0;
             // The bullet counts only in bullet mode, while the numbering scheme is compared in
             // either mode.

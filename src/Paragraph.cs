@@ -19,10 +19,6 @@ namespace Pro.Text
 	{
 		private readonly List<RunBase> _runs = new List<RunBase>();
 		private ParagraphSettings _settings;
-		/// <summary>
-		/// Hash is computed on first request and reused afterwards.
-		/// </summary>
-		private int? _hashCode;
 		private UndoStack _undoStack;
 
 		/// <summary>
@@ -48,7 +44,7 @@ namespace Pro.Text
 		/// <summary>
 		/// Gets the complete text of the paragraph.
 		/// </summary>
-		public string AllText => this.Select(r => r.PlainText).Aggregate((l, r) => l + r);
+		public string AllText => this.Select(r => r.PlainText).Aggregate(string.Empty, (l, r) => l + r);
 
 
 		/// <summary>
@@ -120,10 +116,7 @@ namespace Pro.Text
 
 		public override int GetHashCode()
 		{
-			if (_hashCode == null)
-				_hashCode = HashCodeHelper.GenerateHashCode(new IEnumerable[] { _runs }, _settings);
-
-			return _hashCode.Value;
+			return HashCodeHelper.GenerateHashCode(new IEnumerable[] { _runs }, _settings);
 		}
 
 

@@ -116,9 +116,8 @@ namespace Pro.Text
 
         public bool IsStrokeVisible
         {
-            // A stroke counts as visible only when it is at least 1 thick. A thickness of 0.5
-            // reads as hidden.
-            get { return StrokeThickness >= 1; }
+            // A stroke counts as visible whenever it is drawn, that is at any thickness above 0.
+            get { return StrokeThickness > 0; }
             set
             {
                 // Returning early keeps a second hide from overwriting the saved thickness with 0.
@@ -231,42 +230,36 @@ namespace Pro.Text
         #region Overrides
 
         /// <summary>
-        /// The hash is computed once and cached. No setter clears _hashCode, so a change made after
-        /// the first call leaves a stale hash. Avoid changing an instance that is stored in a hash
-        /// set or used as a dictionary key.
+        /// The hash is worked out on each call, so it follows every change. Like Equals, it leaves
+        /// out the stroke colour while no stroke is drawn.
         /// </summary>
         public override int GetHashCode()
         {
-            if (_hashCode == null)
-            {
-                // The range array is passed separately so its contents are hashed, not its
-                // reference.
-                _hashCode = HashCodeHelper.GenerateHashCode(new IEnumerable[] { _chordSuperscriptRanges },
-                    _font,
-                    _characterSize,
-                    _characterSpacing,
-                    _scriptLevel,
-                    _fill,
-                    _strokeThickness,
-                    _strokeColor,
-                    _underline,
-                    _underlineColor,
-                    _highlightColor,
-                    _strikethrough,
-                    _capitalizationType,
-                    _tabularNumbers,
-                    _chordAnnotation,
-                    _preserveFillColor);
-            }
-            return _hashCode.Value;
+            // The range array is passed separately so its contents are hashed, not its
+            // reference.
+            return HashCodeHelper.GenerateHashCode(new IEnumerable[] { _chordSuperscriptRanges },
+                _font,
+                _characterSize,
+                _characterSpacing,
+                _scriptLevel,
+                _fill,
+                _strokeThickness,
+                _strokeThickness == 0 ? default : _strokeColor,
+                _underline,
+                _underlineColor,
+                _highlightColor,
+                _strikethrough,
+                _capitalizationType,
+                _tabularNumbers,
+                _chordAnnotation,
+                _preserveFillColor);
         }
 
         public override bool Equals(object obj) => obj is RunSettings other && Equals(other);
 
         /// <summary>
         /// Stroke colour is compared only when the stroke thickness is non-zero. With no stroke
-        /// drawn, two runs that differ only in colour count as equal. The hash still includes
-        /// _strokeColor, so such equal objects can hash differently.
+        /// drawn, two runs that differ only in colour count as equal.
         /// </summary>
         public bool Equals(RunSettings other) => _font == other._font &&
                                                        _characterSize == other._characterSize &&
@@ -292,7 +285,7 @@ namespace Pro.Text
         /// <summary>
         /// This is a shallow copy. The fill, the font and the range array are shared with the
         /// original. _oldStrokeThickness is copied so that toggling visibility on the clone
-        /// restores the same thickness. The cached hash is not copied.
+        /// restores the same thickness.
         /// </summary>
         public RunSettings Clone() => new RunSettings(_font, _characterSize, _characterSpacing, _fill, _strokeThickness, _strokeColor)
         {
@@ -358,7 +351,6 @@ namespace Pro.Text
         private string _chordAnnotation;
         private Range[] _chordSuperscriptRanges = new Range[0];
         private bool _preserveFillColor;
-        private int? _hashCode;
 
         #endregion
     }

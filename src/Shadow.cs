@@ -55,10 +55,10 @@ namespace Pro.Text
         }
 
         /// <summary>
-        /// The hash covers every field, but Equals treats all disabled shadows as equal. Two
-        /// disabled shadows with different fields can therefore produce different hashes.
+        /// The hash covers every field of an enabled shadow. Equals treats all disabled shadows as
+        /// equal, so they all hash alike.
         /// </summary>
-        public override int GetHashCode() => HashCodeHelper.GenerateHashCode(_isEnabled, _blurRadius, _opacity, _color, _angle, _offset);
+        public override int GetHashCode() => _isEnabled ? HashCodeHelper.GenerateHashCode(_isEnabled, _blurRadius, _opacity, _color, _angle, _offset) : HashCodeHelper.GenerateHashCode(_isEnabled);
 
         public override bool Equals(object obj) {
             return obj is Shadow && Equals(obj as Shadow);

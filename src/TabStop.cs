@@ -12,12 +12,6 @@ namespace Pro.Text
     /// </summary>
     public class TabStop : NotifyPropertyChangedBase, IEquatable<TabStop>
     {
-        /// <summary>
-        /// The hash is computed once and cached from the position only, even though Position is
-        /// settable. Equals also compares the type.
-        /// </summary>
-        private int? _hashCode;
-
         private double _position;
         private TabStopType _type;
 
@@ -44,11 +38,12 @@ namespace Pro.Text
             _type = type;
         }
 
+        /// <summary>
+        /// The hash is computed from the position only, so that it follows a moved stop. Equals
+        /// also compares the type.
+        /// </summary>
         public override int GetHashCode() {
-            if (!_hashCode.HasValue) {
-                _hashCode = HashCodeHelper.GenerateHashCode(_position);
-            }
-            return _hashCode.Value;
+            return HashCodeHelper.GenerateHashCode(_position);
         }
         public override bool Equals(object obj) {
             return obj is TabStop && Equals(obj as TabStop);

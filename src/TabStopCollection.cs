@@ -17,8 +17,6 @@ namespace Pro.Text
     {
         private const double DefaultStopSpacing = 80.0;
 
-        private int? _hashCode;
-
         private UndoStack _undoStack;
         public UndoStack UndoStack {
             get => _undoStack;
@@ -35,12 +33,9 @@ namespace Pro.Text
         public event Action<TabStopCollection> TabStopsChanged;
 
         public override int GetHashCode() {
-            if (!_hashCode.HasValue) {
-                // The hash is cached on first use and is not recalculated when stops are added or
-                // removed.
-                _hashCode = HashCodeHelper.GenerateHashCode(new IEnumerable[] { Collection }, Array.Empty<object>());
-            }
-            return _hashCode.Value;
+            // The hash is worked out on each call, so it follows the stops that are added, removed
+            // or moved.
+            return HashCodeHelper.GenerateHashCode(new IEnumerable[] { Collection }, Array.Empty<object>());
         }
 
         /// <summary>
@@ -115,13 +110,10 @@ namespace Pro.Text
         }
         /// <summary>
         /// Snaps to multiples of 80. An exact multiple moves a whole step, so 160 gives 240 forward
-        /// and 80 back, while 100 gives 160 forward. For negative positions the direction is
-        /// flipped, so -100 searching forward gives -160.
+        /// and 80 back, while 100 gives 160 forward. Negative positions snap the same way, so -100
+        /// searching forward gives -80.
         /// </summary>
         private double GetDefaultPosition(double position, bool forward) {
-            if (position < 0) {
-                forward = !forward;
-            }
             double computed = ((forward) ? Math.Ceiling(position / DefaultStopSpacing) : Math.Floor(position / DefaultStopSpacing)) * DefaultStopSpacing;
             if (computed == position) {
                 if (forward) {

@@ -63,9 +63,10 @@ namespace Pro.Text
                 if (_paragraphSettings != null)
                 {
                     _paragraphSettings.PropertyChanged -= OnSettingsChanged;
-                    // Only the collection handler moves with the settings object. Handlers already
-                    // attached to individual tab stops stay attached.
+                    // The collection handler and the handlers on its tab stops move with the
+                    // settings object.
                     _paragraphSettings.TabStops.CollectionChanged -= TabStops_CollectionChanged;
+                    _paragraphSettings.TabStops.ForEach(t => t.PropertyChanged -= TabStops_PropertyChanged);
                 }
 
                 if (changed)
@@ -77,6 +78,7 @@ namespace Pro.Text
                 {
                     _paragraphSettings.PropertyChanged += OnSettingsChanged;
                     _paragraphSettings.TabStops.CollectionChanged += TabStops_CollectionChanged;
+                    _paragraphSettings.TabStops.ForEach(t => t.PropertyChanged += TabStops_PropertyChanged);
                 }
 
                 if (changed)
@@ -158,8 +160,8 @@ namespace Pro.Text
         private void OnSettingsChanged(object sender, PropertyChangedEventArgs e) => OnDocumentSettingsChanged();
         private void TabStops_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Tab stops that were already present before a handler was hooked get no property
-            // handler; only stops added later are tracked.
+            // Tab stops present when the settings were assigned got their handler then; this tracks
+            // the stops added or removed later.
             e.OldItems?.OfType<TabStop>().ForEach(t => t.PropertyChanged -= TabStops_PropertyChanged);
             e.NewItems?.OfType<TabStop>().ForEach(t => t.PropertyChanged += TabStops_PropertyChanged);
 

@@ -56,11 +56,6 @@ namespace Pro.Text
 		private bool _hasActualChanges;
 
 		/// <summary>
-		/// The cache variable for the generated hashcode.
-		/// </summary>
-		private int? _hashCode;
-
-		/// <summary>
 		/// The undo stack that stores all undo reversibility for this class and all descendant members.
 		/// </summary>
 		private UndoStack _undoStack;
@@ -331,12 +326,8 @@ namespace Pro.Text
 		/// </returns>
 		public override int GetHashCode()
 		{
-			if (!_hashCode.HasValue)
-			{
-				// The value is computed once and cached in the field.
-				_hashCode = HashCodeHelper.GenerateHashCode(new IEnumerable[] { _paragraphs, ListSettingsCollection }, Settings);
-			}
-			return _hashCode.Value;
+			// The value is worked out on each call, so it follows every edit.
+			return HashCodeHelper.GenerateHashCode(new IEnumerable[] { _paragraphs, ListSettingsCollection }, Settings);
 		}
 
 		/// <summary>
@@ -1777,10 +1768,15 @@ namespace Pro.Text
 			UndoStack?.BeginCommit(UndoActionTypes.Text.ToAction());
 			StartChange();
 
-			// Each source paragraph object itself is inserted into this document, not a copy. When
+			// Copies of the source paragraphs are inserted, so the source keeps its own. When
 			// prepending, the paragraphs go in from index 0 on, keeping their order.
 			int index = prepend ? 0 : _paragraphs.Count;
-			other.ForEach(p => InsertParagraph(index++, p));
+			other.ForEach(p =>
+			{
+				Paragraph copy = new Paragraph(p.Settings.Clone());
+				p.ForEach(r => copy.AddRun(r.Clone()));
+				InsertParagraph(index++, copy);
+			});
 
 			FinishChange();
 			UndoStack?.EndCommit(canMerge: true);

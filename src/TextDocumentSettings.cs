@@ -29,12 +29,6 @@ namespace Pro.Text
 		string _transformDelimiter;
 		ScaleMode _scaleMode;
 
-		/// <summary>
-		/// Cached on first use and never cleared, so a hash taken before a property change stays
-		/// stale; LayoutWidth is not part of the hash, although Equals compares it.
-		/// </summary>
-		int? _hashCode = null;
-
 		UndoStack _undoStack;
 		#endregion
 
@@ -151,11 +145,13 @@ namespace Pro.Text
 		}
 
 
+		/// <summary>
+		/// Worked out on each call, so it follows property changes; LayoutWidth is not part of the
+		/// hash, although Equals compares it.
+		/// </summary>
 		public override int GetHashCode()
 		{
-			if (_hashCode == null)
-				_hashCode = HashCodeHelper.GenerateHashCode(_alignment, _transform, _transformDelimiter, _scaleMode, Margins, Shadow, ChordPro);
-			return _hashCode.Value;
+			return HashCodeHelper.GenerateHashCode(_alignment, _transform, _transformDelimiter, _scaleMode, Margins, Shadow, ChordPro);
 		}
 		public override bool Equals(object obj) => obj is TextDocumentSettings asDoc && Equals(asDoc);
 		/// <summary>

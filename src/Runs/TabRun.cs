@@ -16,8 +16,6 @@ namespace Pro.Text.Runs
 
         private int _tabCount;
 
-        private int? _hashCode;
-
         public override RunType RunType
         {
             get { return RunType.Tab; }
@@ -101,12 +99,8 @@ namespace Pro.Text.Runs
 
         public override int GetHashCode()
         {
-            // The hash is worked out once and then cached. It is not recomputed after the tab
-            // count changes.
-            if (!_hashCode.HasValue)
-                _hashCode = HashCodeHelper.GenerateHashCode(base.GetHashCode(), _tabCount);
-
-            return _hashCode.Value;
+            // The hash is worked out on each call, so it follows later changes to the tab count.
+            return HashCodeHelper.GenerateHashCode(base.GetHashCode(), _tabCount);
         }
 
         protected override bool OnEquals(RunBase other)

@@ -12,8 +12,6 @@ namespace Pro.Text.Runs
     {
         private string _text;
 
-        private int? _hashCode;
-
         public override RunType RunType
         {
             get { return RunType.Text; }
@@ -96,11 +94,8 @@ namespace Pro.Text.Runs
 
         public override int GetHashCode()
         {
-            // The hash is cached on first use and does not follow later changes to Text.
-            if (!_hashCode.HasValue)
-                _hashCode = HashCodeHelper.GenerateHashCode(base.GetHashCode(), _text);
-
-            return _hashCode.Value;
+            // The hash is worked out on each call, so it follows later changes to Text.
+            return HashCodeHelper.GenerateHashCode(base.GetHashCode(), _text);
         }
 
         protected override bool OnEquals(RunBase other)

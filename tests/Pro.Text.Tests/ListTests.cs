@@ -69,6 +69,16 @@ namespace Pro.Text.Tests
 		}
 
 		[Fact]
+		public void LevelIsMatchedToAPresetOfItsOwnMode()
+		{
+			var numbered = new LevelSettings { IsBullet = false };
+			var square = ListPresetFactory.LoadPreset(ListPreset.Square).Levels[0];
+
+			Assert.False(ListPresetFactory.LoadPreset(ListPresetFactory.MatchToPreset(numbered)).Levels[0].IsBullet);
+			Assert.Equal(ListPreset.Square, ListPresetFactory.MatchToPreset(square));
+		}
+
+		[Fact]
 		public void LevelsAreAddedAsCopiesOfTheLastLevel()
 		{
 			var list = ListPresetFactory.LoadPreset(ListPreset.Arabic);

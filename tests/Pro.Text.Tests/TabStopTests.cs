@@ -23,7 +23,7 @@ namespace Pro.Text.Tests
 		[InlineData(100, true, 160)]
 		[InlineData(160, true, 240)]
 		[InlineData(160, false, 80)]
-		[InlineData(-100, true, -160)]
+		[InlineData(-100, true, -80)]
 		public void DefaultStopsLieEveryEightyUnits(double position, bool forward, double expected)
 		{
 			var stops = new TabStopCollection();
