@@ -285,6 +285,8 @@ namespace Pro.Text
         private int _compositionIndex = -1;
         private string _compositionString;
 
+        private int _frozenLastCharacterIndex;
+
         private bool _canTransform = true;
         private bool _wordWrapped;
 
@@ -295,8 +297,8 @@ namespace Pro.Text
 
         /// <summary>
         /// Freezing lays out and prepares rendering once, then detaches from the document. A frozen
-        /// instance never re-arranges, and setters throw. Arranged queries that need _document,
-        /// such as clicks below the text, no longer have it.
+        /// instance never re-arranges, and setters throw. The document's last character index is
+        /// kept for clicks below the text.
         /// </summary>
         public void Freeze()
         {
@@ -309,6 +311,7 @@ namespace Pro.Text
             IsFrozen = true;
             EnsureArranged();
             EnsureRenderPrepared();
+            _frozenLastCharacterIndex = _document?.LastCharacterIndex ?? 0;
             _document = null;
             // Clones the shadow so later edits to the document's shadow do not reach a frozen
             // instance.
@@ -991,12 +994,12 @@ namespace Pro.Text
             Line searchedLine = null;
 
             // Positions above the first line map to index 0, and below the last line to the
-            // document's last index; this reads _document, which Freeze sets to null.
+            // document's last index, which Freeze keeps when it lets go of _document.
             if (!_lines.Any() || position.Y < _lines.Min(l => l.Top))
                 return 0;
 
             if (position.Y > _lines.Max(l => l.Top + l.LineHeight))
-                return _document.LastCharacterIndex;
+                return _document?.LastCharacterIndex ?? _frozenLastCharacterIndex;
 
             for (var lineIndex = 0; lineIndex < _lines.Length; lineIndex++)
             {
@@ -1338,7 +1341,12 @@ namespace Pro.Text
                     if (overflow && error <= LowerTolerance ||
                         !overflow && error <= UpperTolerance)
                     {
-                        // Capture overflow state from last arrange.
+                        // An overflowing last try gives way to the largest scalar that fitted, so
+                        // the kept layout is the one whose overflow state is captured.
+                        if (overflow)
+                            arrange(lastGood, null);
+
+                        // Capture overflow state from the last fitting arrange.
                         _didOverflow = didOverflow;
                         _overflowCharacterIndex = overflowCharacterIndex;
                         _overflowBreakIndex = overflowBreakIndex;
@@ -1990,6 +1998,10 @@ namespace Pro.Text
                                     var capitalizedComposition = run.Settings.CapitalizationType.CapitalizeText(_compositionString);
                                     for (int i = 0; i < capitalizedComposition.Length; i++)
                                         settingsLookup.Add(run.Settings);
+                                    // The composition carries no annotations, and the lookup keeps
+                                    // one entry per character.
+                                    if (RenderAnnotations)
+                                        annotationsLookup.InsertRange(lookupOffset + compositionStart, new ShapedCharacter[capitalizedComposition.Length][]);
 
                                     runText = runText.Insert(compositionStart, capitalizedComposition);
                                     hasComposed = true;

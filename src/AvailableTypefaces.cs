@@ -106,6 +106,8 @@ namespace Pro.Text
                             if (!files.Contains(normalizedFilename) && File.Exists(normalizedFilename))
                                 files.Add(normalizedFilename);
                         }
+
+                        registryKey.Dispose();
                     }
 
                     if (Directory.Exists(directory))

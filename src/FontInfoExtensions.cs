@@ -29,13 +29,15 @@ namespace Pro.Text
 		public static FontInfo Decode(string value)
 		{
 			string[] segments = value.Split(',');
+			// Encode writes a null name as an empty segment, so an empty segment reads back as null.
+			string name(int index) => segments[index].Length == 0 ? null : segments[index];
 			return new FontInfo(
-				segments[0],
-				segments[1],
-				segments[2],
-				segments[3],
-				segments[4],
-				segments[5],
+				name(0),
+				name(1),
+				name(2),
+				name(3),
+				name(4),
+				name(5),
 				System.Windows.FontWeight.FromOpenTypeWeight(int.Parse(segments[6])),
 				System.Windows.FontStretch.FromOpenTypeStretch(int.Parse(segments[7])),
 				segments[8].Decode());

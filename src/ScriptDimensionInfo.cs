@@ -80,10 +80,10 @@ namespace Pro.Text
 			for (var i = 1; i < scriptLevel.Abs(); i++)
 			{
 				// Each deeper level adds the base offset shrunk by the running scale, and the
-				// scale is then squared. For example, offset 0.3, scale 0.5 and level 3 give 0.3 +
-				// 0.15 + 0.075 = 0.525.
+				// scale then becomes the size of the next level. For example, offset 0.3, scale
+				// 0.5 and level 3 give 0.3 + 0.15 + 0.075 = 0.525.
 				sum += offset.ComponentwiseProduct(scale);
-				scale = scale.ComponentwiseProduct(scale);
+				scale = GetSizeScalar(scriptLevel.Sign() * (i + 1));
 			}
 
 			return sum;

@@ -73,6 +73,7 @@ namespace Pro.Text.RTF
 
             SwitchFont(_fontTable.GetFontData(0).Name);
             ParseGroup(rootGroup, encoding, new[] { fontGroup, colorGroup, expandedColorGroup, listGroup, listOverrideGroup, stylesheetGroup }, macRTF);
+            EndParagraph();
         }
 
         private void ParseGroup(Group rootGroup, Encoding encoding, IEnumerable<Group> ignoredGroups, bool macRTF, int placeholderCount = 1)
@@ -258,7 +259,7 @@ namespace Pro.Text.RTF
 
                         // A line spacing mode token, if one follows, applies to this value and is
                         // consumed here. Without it the value is treated as absolute.
-                        if (nextToken.TokenType == TokenType.LineSpacingMode)
+                        if (nextToken?.TokenType == TokenType.LineSpacingMode)
                         {
                             lineSpacingMode = ((Tokens.LineSpacingMode)nextToken).Mode;
                             skipToken = true;
@@ -325,7 +326,7 @@ namespace Pro.Text.RTF
 
                     // Each paragraph break closes the open paragraph and starts a new one; the
                     // document's first paragraph is open from the start. The final EndParagraph
-                    // after the loop closes the last paragraph even when no break was seen.
+                    // after the root group closes the last paragraph even when no break was seen.
                     case TokenType.ParagraphBreak:
                         EndParagraph();
                         StartParagraph();
@@ -369,7 +370,7 @@ namespace Pro.Text.RTF
                     case TokenType.ShadowPosX:
                         // A shadow offset is only reported when its X and Y tokens are adjacent,
                         // in either order. A lone X or Y is ignored.
-                        if (nextToken.TokenType == TokenType.ShadowPosY)
+                        if (nextToken?.TokenType == TokenType.ShadowPosY)
                         {
                             skipToken = true;
                             ChangeShadowPosition(((ShadowPosX)token).X, ((ShadowPosY)nextToken).Y);
@@ -377,7 +378,7 @@ namespace Pro.Text.RTF
                         break;
 
                     case TokenType.ShadowPosY:
-                        if (nextToken.TokenType == TokenType.ShadowPosX)
+                        if (nextToken?.TokenType == TokenType.ShadowPosX)
                         {
                             skipToken = true;
                             ChangeShadowPosition(((ShadowPosX)nextToken).X, ((ShadowPosY)token).Y);
@@ -495,7 +496,7 @@ namespace Pro.Text.RTF
                         // tokens.
                         if (placeholderCount > 0)
                         {
-                            if (nextToken.TokenType == TokenType.PlainText)
+                            if (nextToken?.TokenType == TokenType.PlainText)
                             {
                                 var remainder = ((PlainText)nextToken).Text.Substring(placeholderCount);
                                 if (!string.IsNullOrEmpty(remainder))
@@ -503,7 +504,7 @@ namespace Pro.Text.RTF
 
                                 skipToken = true;
                             }
-                            else if (nextToken.TokenType == TokenType.HexCharacter)
+                            else if (nextToken?.TokenType == TokenType.HexCharacter)
                                 skipCount = placeholderCount;
                         }
                         break;
@@ -521,10 +522,9 @@ namespace Pro.Text.RTF
                 }
             }
 
-            // Bytes still buffered at the end of the group are flushed before the paragraph is
-            // closed.
+            // Bytes still buffered at the end of the group are flushed, before the caller goes on
+            // or, after the root group, closes the last paragraph.
             parseEncodedCharacters();
-            EndParagraph();
         }
 
         /// <summary>

@@ -34,13 +34,13 @@ namespace Pro.Text.RTF.Tokens
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
             // The raw value is scaled down by 100000, so c50000 gives 0.5; writing back multiplies
-            // again and truncates.
+            // again and rounds, so the number read is written back.
             Value = double.Parse(value) / 100000;
         }
 
         protected internal override string ToRawValue()
         {
-            return $"c{(long)(Value * 100000)}";
+            return $"c{(long)System.Math.Round(Value * 100000)}";
         }
 
         #endregion
