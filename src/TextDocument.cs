@@ -492,7 +492,7 @@ namespace Pro.Text
 				// The local index is clamped to the paragraph's text length, so an index at the
 				// delimiter splits off an empty tail. New settings are cloned, either from the
 				// argument or from the paragraph being split.
-				Paragraph paragraph2 = SplitParagraph(
+				Paragraph newParagraph = SplitParagraph(
 					paragraph,
 					Math.Min(currentIndex, paragraph.TextLength),
 					paragraphSettings?.Clone() ?? paragraph.Settings.Clone());
@@ -502,7 +502,7 @@ namespace Pro.Text
 				returnIndex++;
 
 				int index = GetParagraphIndex(paragraph) + 1;
-				InsertParagraph(index, paragraph2);
+				InsertParagraph(index, newParagraph);
 			}
 			else
 			{
@@ -699,10 +699,10 @@ namespace Pro.Text
 				// A source list index refers to the source's list collection. It is remapped to an
 				// equal entry already in this document, or to a newly added clone, so the
 				// paragraph keeps the same list formatting.
-				int targetListIndex = clonedParagraphSettings.ListIndex;
-				if (targetListIndex >= 0 && other.ListSettingsCollection.Count > 0 && targetListIndex < other.ListSettingsCollection.Count)
+				int sourceListIndex = clonedParagraphSettings.ListIndex;
+				if (sourceListIndex >= 0 && other.ListSettingsCollection.Count > 0 && sourceListIndex < other.ListSettingsCollection.Count)
 				{
-					ListSettings settings = other.ListSettingsCollection[targetListIndex];
+					ListSettings settings = other.ListSettingsCollection[sourceListIndex];
 					if (ListSettingsCollection.Contains(settings))
 					{
 						clonedParagraphSettings.ListIndex = ListSettingsCollection.IndexOf(settings);
@@ -788,21 +788,21 @@ namespace Pro.Text
 
 				TabStopCollection tabStops = settings.TabStops;
 				// This is the position of the first line's start, and the tab stops are searched
-				// from it. newPosition is a signed distance, not an absolute position. For
+				// from it. indentChange is a signed distance, not an absolute position. For
 				// example, at 20 with stops every 36, increasing gives 36 - 20 = 16 added to
 				// LeftIndent.
 				double currentPosition = settings.LeftIndent + settings.FirstLineIndent;
-				double newPosition = (increase ? tabStops.FindNextStopPosition(currentPosition, out TabStopType _, true) : tabStops.FindPreviousStopPosition(currentPosition, out TabStopType _, true)) - currentPosition;
+				double indentChange = (increase ? tabStops.FindNextStopPosition(currentPosition, out TabStopType _, true) : tabStops.FindPreviousStopPosition(currentPosition, out TabStopType _, true)) - currentPosition;
 
 				if (increase)
 				{
 					settings.LevelIndex++;
-					settings.LeftIndent += newPosition;
+					settings.LeftIndent += indentChange;
 				}
 				else if (!increase && settings.LevelIndex > 0)
 				{
 					settings.LevelIndex--;
-					settings.LeftIndent += newPosition;
+					settings.LeftIndent += indentChange;
 				}
 			});
 			FinishChange();
@@ -979,8 +979,6 @@ namespace Pro.Text
 			ClampRange(range, out int start, out int end);
 
 			string result = string.Empty;
-			int searchIndex = start;
-			FindParagraph(ref searchIndex);
 
 			for (int actualIndex = start; actualIndex < end;)
 			{
@@ -1306,7 +1304,7 @@ namespace Pro.Text
 			// This counts down from the document end: one for each trailing whitespace character,
 			// and one for each delimiter of a fully blank trailing paragraph. The remaining value
 			// is where the removal starts.
-			int trimCount = LastCharacterIndex;
+			int trimStart = LastCharacterIndex;
 			bool hasTextChar = false;
 
 			foreach (Paragraph p in _paragraphs.Reverse())
@@ -1318,7 +1316,7 @@ namespace Pro.Text
 					{
 						if (char.IsWhiteSpace(text[i]))
 						{
-							trimCount--;
+							trimStart--;
 						}
 						else
 						{
@@ -1337,14 +1335,14 @@ namespace Pro.Text
 					break;
 				}
 				
-				trimCount--;
+				trimStart--;
 			}
 			
-			// When nothing is trailing, trimCount still equals LastCharacterIndex and nothing is
+			// When nothing is trailing, trimStart still equals LastCharacterIndex and nothing is
 			// removed.
-			if (trimCount < LastCharacterIndex)
+			if (trimStart < LastCharacterIndex)
 			{
-				RemoveCharacters(new Range(trimCount, LastCharacterIndex));
+				RemoveCharacters(new Range(trimStart, LastCharacterIndex));
 			}
 
 			FinishChange();
@@ -1457,7 +1455,7 @@ namespace Pro.Text
 
 			// Start equal to End marks a caret rather than a span. In that case the run is looked
 			// up behind the caret, and the loop steps past that run.
-			bool isSelection = range.Start == range.End;
+			bool isCaret = range.Start == range.End;
 
 			for (int i = range.Start; i <= range.End;)
 			{
@@ -1479,7 +1477,7 @@ namespace Pro.Text
 				else
 				{
 					int runIndex = index;
-					RunBase run = FindRun(paragraph, ref runIndex, paragraph.TextLength > 0 ? isSelection : true);
+					RunBase run = FindRun(paragraph, ref runIndex, paragraph.TextLength > 0 ? isCaret : true);
 					if (run == null)
 					{
 						break;
@@ -1488,7 +1486,7 @@ namespace Pro.Text
 					// This advances to the end of the found run, measured from the local offset in
 					// it.
 					i += run.Length - runIndex;
-					if (isSelection || (paragraph.TextLength == 0))
+					if (isCaret || (paragraph.TextLength == 0))
 					{
 						i++;
 					}
@@ -1915,7 +1913,7 @@ namespace Pro.Text
 
 					foreach (Paragraph p in _paragraphs)
 					{
-						SetParagrapSettingsAttributeValue(p.Settings, pi, value, attribute);
+						SetParagraphSettingsAttributeValue(p.Settings, pi, value, attribute);
 					}
 				}
 			}
@@ -2116,7 +2114,7 @@ namespace Pro.Text
 			// The run generator always receives a clone. Null settings fall back to the run at the
 			// insertion point, which is the preceding run at a boundary because FindRun looks
 			// behind here.
-			RunBase clonedRun = newRunGenerator((settings ?? (currentRun != null ? currentRun.Settings : new RunSettings())).Clone());
+			RunBase newRun = newRunGenerator((settings ?? (currentRun != null ? currentRun.Settings : new RunSettings())).Clone());
 
 			int index = currentRun != null ? paragraph.GetRunIndex(currentRun) : 0;
 
@@ -2138,8 +2136,8 @@ namespace Pro.Text
 
 			// The returned caret position advances by the inserted length. A TabRun contributes
 			// its own Length, not the tab count.
-			returnIndex += clonedRun.Length;
-			paragraph.InsertRun(clonedRun, index + 1);
+			returnIndex += newRun.Length;
+			paragraph.InsertRun(newRun, index + 1);
 
 			// Compacting here merges the new run with neighbours of equal settings and drops empty
 			// runs. Callers must therefore not hold run indices across this call.
@@ -2347,7 +2345,7 @@ namespace Pro.Text
 					// A paragraph property becomes the document default only when every paragraph
 					// holds an equal value. For example, with left indents of 0, 0 and 12 the
 					// default is left unchanged.
-					bool hasTextOfEqualParagraphs = _paragraphs.Select(p => p.Settings).All(s =>
+					bool isEqualInAllParagraphs = _paragraphs.Select(p => p.Settings).All(s =>
 						Equals(s.GetType().GetProperty(pi.Name)?.GetValue(s), value));
 
 					TextDocumentAttribute attribute = Attribute
@@ -2355,9 +2353,9 @@ namespace Pro.Text
 
 					// Tab stops are the exception: they are always taken from the first paragraph,
 					// even when the paragraphs disagree.
-					if (hasTextOfEqualParagraphs || attribute?.Type == TextAttributeType.TabStops)
+					if (isEqualInAllParagraphs || attribute?.Type == TextAttributeType.TabStops)
 					{
-						SetParagrapSettingsAttributeValue(_attributes.ParagraphSettings, pi, value, attribute);
+						SetParagraphSettingsAttributeValue(_attributes.ParagraphSettings, pi, value, attribute);
 					}
 				}
 
@@ -2378,12 +2376,12 @@ namespace Pro.Text
 					}
 
 					object value = pi.GetValue(firstRun.Settings);
-					bool hasTextOfEqualRuns = _paragraphs.SelectMany(p => p).Select(r => r.Settings).All(s =>
+					bool isEqualInAllRuns = _paragraphs.SelectMany(p => p).Select(r => r.Settings).All(s =>
 						Equals(s.GetType().GetProperty(pi.Name)?.GetValue(s), value));
 
 					// When scripted runs were skipped, the chosen baseline run's values are copied
 					// even if other runs disagree.
-					if (hasTextOfEqualRuns || skippedScriptRuns)
+					if (isEqualInAllRuns || skippedScriptRuns)
 					{
 						pi.SetValue(_attributes.RunSettings, value);
 					}
@@ -2413,7 +2411,7 @@ namespace Pro.Text
 			}
 		}
 
-		private void SetParagrapSettingsAttributeValue(
+		private void SetParagraphSettingsAttributeValue(
 			ParagraphSettings settings,
 			PropertyInfo pi,
 			object value,
