@@ -280,7 +280,7 @@ namespace Pro.Text.RTF
                             default:
                                 // Multiple mode divides by 12, so a spacing of 24 becomes a factor
                                 // of 2.
-                                ChangeLineSpacing(LineSpacingMode.Multiple, lineSpacing / 12);
+                                ChangeLineSpacing(LineSpacingMode.Multiple, lineSpacing / Constants.SingleLineSpacing);
                                 break;
                         }
                         break;
@@ -517,7 +517,7 @@ namespace Pro.Text.RTF
                         break;
 
                     case TokenType.EmDash:
-                        InsertPlainText("—");
+                        InsertPlainText(EmDash.UnicodeCharacter);
                         break;
                 }
             }
@@ -604,9 +604,9 @@ namespace Pro.Text.RTF
 
                             // This applies the same fallback skipping as the body, but only for
                             // plain text that directly follows.
-                            if (placeholderCount > 0 && nextToken is PlainText styleText)
+                            if (placeholderCount > 0 && nextToken is PlainText fallbackText)
                             {
-                                family += styleText.Text.Substring(placeholderCount);
+                                family += fallbackText.Text.Substring(placeholderCount);
                                 skipToken = true;
                             }
                             break;
@@ -666,15 +666,15 @@ namespace Pro.Text.RTF
         /// </summary>
         private void ParseExpandedColorTable(Group expandedColorGroup)
         {
-            foreach (var colorGroup in expandedColorGroup.Tokens.Skip(2).Split(x => x.TokenType == TokenType.GroupDelimiter, true))
+            foreach (var colorGroupTokens in expandedColorGroup.Tokens.Skip(2).Split(x => x.TokenType == TokenType.GroupDelimiter, true))
             {
-                if (!colorGroup.Any())
+                if (!colorGroupTokens.Any())
                 {
                     _colorTable.LoadDefaultColor();
                     continue;
                 }
 
-                var components = colorGroup.OfType<ExpandedColorComponent>().Select(c => c.Value).ToArray();
+                var components = colorGroupTokens.OfType<ExpandedColorComponent>().Select(c => c.Value).ToArray();
                 // Missing components default to 0, except alpha, which defaults to 1 (opaque).
                 double getComponent(int index, bool isAlpha)
                 {
@@ -684,7 +684,7 @@ namespace Pro.Text.RTF
                     return components[index];
                 }
 
-                switch (colorGroup[0].TokenType)
+                switch (colorGroupTokens[0].TokenType)
                 {
                     case TokenType.ColorSpaceGrayscale:
                         _colorTable.LoadGrayscaleColor(

@@ -42,7 +42,7 @@ namespace Pro.Text.RTF
 			#region Methods
 
 			// Throws when text or a closing brace comes before any opening brace.
-			void handleText()
+			void ensureGroupStarted()
 			{
 				if (group == null)
 				{
@@ -173,7 +173,7 @@ namespace Pro.Text.RTF
 							}
 							else
 							{
-								handleText();
+								ensureGroupStarted();
 							}
 
 							// Invalid extended groups are dropped from their parent, because a
@@ -205,7 +205,7 @@ namespace Pro.Text.RTF
 							}
 							else
 							{
-								handleText();
+								ensureGroupStarted();
 							}
 						}
 						isControl = true;
@@ -226,7 +226,7 @@ namespace Pro.Text.RTF
                         }
                         else
                         {
-                            handleText();
+                            ensureGroupStarted();
                         }
                         group.Tokens.Add(new GroupDelimiter());
                         break;
@@ -276,7 +276,7 @@ namespace Pro.Text.RTF
 						group.Tokens.Add(new TabCharacter());
 						break;
 					default:
-						handleText();
+						ensureGroupStarted();
 						read += nextChar;
 						break;
 				}
