@@ -30,12 +30,12 @@ namespace Pro.Text.RTF.Tokens
 		protected override void ParseRawValue(string value, string[] additionalValues)
 		{
 			// Twips to points, and the sign is kept: slleading-40 gives -2.
-			Spacing = double.Parse(value) / 20;
+			Spacing = double.Parse(value) / Constants.TwipMultiplier;
 		}
 
 		protected internal override string ToRawValue()
 		{
-			return $@"slleading{(int)(Spacing * 20)}";
+			return $@"slleading{(int)(Spacing * Constants.TwipMultiplier)}";
 		}
 
 		#endregion

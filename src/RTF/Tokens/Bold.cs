@@ -35,7 +35,7 @@ namespace Pro.Text.RTF.Tokens
 
 		protected override void ParseRawValue(string value, string[] additionalValues)
 		{
-			IsActive = value != "0" ? true : false;
+			IsActive = value != "0";
 		}
 
 		protected internal override string ToRawValue()

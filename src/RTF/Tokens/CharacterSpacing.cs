@@ -31,7 +31,7 @@ namespace Pro.Text.RTF.Tokens
 		{
 			// The "tw" form is in twips (divided by 20), and the plain form is in quarter points
 			// (divided by 4). Both give points.
-			int factor = value == "tw" ? 20 : 4;
+			int factor = value == "tw" ? Constants.TwipMultiplier : Constants.QuarterPointMultiplier;
 			Spacing = double.Parse(additionalValues[0]) / factor;
 		}
 
@@ -39,7 +39,7 @@ namespace Pro.Text.RTF.Tokens
 		{
 			// Both forms are written, so a reader that knows only one of them still gets the
 			// spacing; 1.5 gives expnd6 and expndtw30.
-			return $@"expnd{(int)(Spacing * 4)}\expndtw{(int)(Spacing * 20)}";
+			return $@"expnd{(int)(Spacing * Constants.QuarterPointMultiplier)}\expndtw{(int)(Spacing * Constants.TwipMultiplier)}";
 		}
 
 		#endregion

@@ -35,12 +35,12 @@ namespace Pro.Text.RTF.Tokens
         {
             // The raw value is scaled down by 100000, so c50000 gives 0.5; writing back multiplies
             // again and rounds, so the number read is written back.
-            Value = double.Parse(value) / 100000;
+            Value = double.Parse(value) / Constants.ExpandedColorMultiplier;
         }
 
         protected internal override string ToRawValue()
         {
-            return $"c{(long)System.Math.Round(Value * 100000)}";
+            return $"c{(long)System.Math.Round(Value * Constants.ExpandedColorMultiplier)}";
         }
 
         #endregion

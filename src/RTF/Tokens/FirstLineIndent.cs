@@ -16,7 +16,7 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            Indentation = double.Parse(value) / 20D;
+            Indentation = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected internal override string ToRawValue()
         {
-            return string.Format("fi{0}", (int)(Indentation * 20D));
+            return string.Format("fi{0}", (int)(Indentation * Constants.TwipMultiplier));
         }
     }
 }

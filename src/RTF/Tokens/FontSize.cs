@@ -16,7 +16,7 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            CharacterSize = int.Parse(value) / 2;
+            CharacterSize = int.Parse(value) / Constants.HalfPointMultiplier;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected internal override string ToRawValue()
         {
-            return string.Format("fs{0}", CharacterSize * 2);
+            return string.Format("fs{0}", CharacterSize * Constants.HalfPointMultiplier);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            Spacing = double.Parse(value) / 20D;
+            Spacing = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected internal override string ToRawValue()
         {
-            return string.Format("sl{0}", (int)(Spacing * 20D));
+            return string.Format("sl{0}", (int)(Spacing * Constants.TwipMultiplier));
         }
     }
 }

@@ -73,12 +73,12 @@ namespace Pro.Text.RTF.Tokens
 			}
 			// Twips to points: margl1440 gives 72. Writing back truncates, so fractions of a twip
 			// are lost.
-			Value = double.Parse(additionalValues[0]) / 20;
+			Value = double.Parse(additionalValues[0]) / Constants.TwipMultiplier;
 		}
 
 		protected internal override string ToRawValue()
 		{
-			return $@"marg{GetEdgeValue()}{(int)(Value * 20)}";
+			return $@"marg{GetEdgeValue()}{(int)(Value * Constants.TwipMultiplier)}";
 		}
 
 		#endregion

@@ -31,12 +31,12 @@ namespace Pro.Text.RTF.Tokens
         {
             // Twips are turned into points: paperw12240 gives 612. Writing back truncates to a
             // whole number of twips.
-            Width = double.Parse(value) / 20;
+            Width = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         protected internal override string ToRawValue()
         {
-            return $@"paperw{(int)(Width * 20)}";
+            return $@"paperw{(int)(Width * Constants.TwipMultiplier)}";
         }
 
         #endregion

@@ -20,7 +20,7 @@ namespace Pro.Text.RTF.Tokens
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
             IsBefore = value == "b";
-            Spacing = double.Parse(additionalValues[0]) / 20D;
+            Spacing = double.Parse(additionalValues[0]) / Constants.TwipMultiplier;
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected internal override string ToRawValue()
         {
-            return string.Format("s{0}{1}", IsBefore ? "b" : "a", (int)(Spacing * 20D));
+            return string.Format("s{0}{1}", IsBefore ? "b" : "a", (int)(Spacing * Constants.TwipMultiplier));
         }
     }
 }

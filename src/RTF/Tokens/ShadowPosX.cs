@@ -16,12 +16,12 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            X = double.Parse(value) / 20D;
+            X = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         protected internal override string ToRawValue()
         {
-            return string.Format("shadx{0}", (int)(X * 20D));
+            return string.Format("shadx{0}", (int)(X * Constants.TwipMultiplier));
         }
     }
 }

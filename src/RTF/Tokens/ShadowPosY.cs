@@ -16,12 +16,12 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            Y = double.Parse(value) / 20D;
+            Y = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         protected internal override string ToRawValue()
         {
-            return string.Format("shady{0}", (int)(Y * 20D));
+            return string.Format("shady{0}", (int)(Y * Constants.TwipMultiplier));
         }
     }
 }

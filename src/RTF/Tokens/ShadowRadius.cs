@@ -16,12 +16,12 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            Radius = double.Parse(value) / 20D;
+            Radius = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         protected internal override string ToRawValue()
         {
-            return string.Format("shadr{0}", (int)(Radius * 20D));
+            return string.Format("shadr{0}", (int)(Radius * Constants.TwipMultiplier));
         }  
     }
 }

@@ -24,14 +24,14 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            Thickness = double.Parse(value) / 20.0;
+            Thickness = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         protected internal override string ToRawValue()
         {
             // The cast truncates toward zero instead of rounding. 1.26 points becomes 25.2 and is
             // written as 25, which reads back as 1.25, so fractions below a twentieth are lost.
-            return $"strokewidth{(int)(Thickness * 20)}";
+            return $"strokewidth{(int)(Thickness * Constants.TwipMultiplier)}";
         }
     }
 }

@@ -21,12 +21,12 @@ namespace Pro.Text.RTF.Tokens
         /// </summary>
         protected override void ParseRawValue(string value, string[] additionalValues)
         {
-            Position = double.Parse(value) / 20D;
+            Position = double.Parse(value) / Constants.TwipMultiplier;
         }
 
         protected internal override string ToRawValue()
         {
-            return string.Format("tx{0}", (int)(Position * 20D));
+            return string.Format("tx{0}", (int)(Position * Constants.TwipMultiplier));
         }
     }
 }
