@@ -80,16 +80,16 @@ namespace Pro.Text
                 return lhs;
             }
 
-            var indicies = new List<int>();
+            var indices = new List<int>();
             void toggleIndex(int index)
             {
-                if (indicies.Contains(index))
+                if (indices.Contains(index))
                 {
-                    indicies.Remove(index);
+                    indices.Remove(index);
                     return;
                 }
 
-                indicies.Add(index);
+                indices.Add(index);
             }
             void processRanges(IEnumerable<Range> ranges)
             {
@@ -106,18 +106,18 @@ namespace Pro.Text
             processRanges(rhs);
 
             // Identical selections on both sides cancel every boundary and leave nothing.
-            if (indicies.Empty())
+            if (indices.Empty())
             {
                 return Array.Empty<Range>();
             }
 
-            indicies.Sort();
+            indices.Sort();
             // Pairs the sorted boundaries in order as start and end. This assumes an even count;
             // when a start equals its end, both flips on that point cancel and the range vanishes.
-            var result = new Range[indicies.Count / 2];
-            for (int i = 0; i < indicies.Count; i += 2)
+            var result = new Range[indices.Count / 2];
+            for (int i = 0; i < indices.Count; i += 2)
             {
-                result[i / 2] = new Range(indicies[i], indicies[i + 1]);
+                result[i / 2] = new Range(indices[i], indices[i + 1]);
             }
             return result;
         }

@@ -59,7 +59,7 @@ namespace Pro.Text
                     ChangeLevel(level);
                     // A list index beyond the collection falls back to bare level settings with
                     // only the level index, so the list text can still be built.
-                    var levelSettins = listIndex >= document.ListSettingsCollection.Count
+                    var levelSettings = listIndex >= document.ListSettingsCollection.Count
                         ? new LevelSettings { LevelIndex = paragraphSettings.LevelIndex }
                         : document.ListSettingsCollection[listIndex].Levels.GetLevelSettings(level);
                     // Without its own bullet colour, the bullet takes the first run's primary fill
@@ -74,7 +74,7 @@ namespace Pro.Text
                         .Where(q => q.Settings.IsPartOfList && q.Settings.ListIndex == listIndex)
                         .TakeWhile(q => q.Settings.LevelIndex >= level)
                         .Count(q => q.Settings.LevelIndex == level);
-                    SetListTextSettings(bulletColor, paragraphSettings.BulletScalar * p[0].Settings.CharacterSize, levelSettins.GetFlatText(number));
+                    SetListTextSettings(bulletColor, paragraphSettings.BulletScalar * p[0].Settings.CharacterSize, levelSettings.GetFlatText(number));
                 }
                 SetLeftIndent(paragraphSettings.LeftIndent);
                 SetFirstLineIndent(paragraphSettings.FirstLineIndent);

@@ -188,9 +188,9 @@ namespace Pro.Text
 
 			// Registered in table order, so where ranges overlap, such as 0x4E00-0x9FAF under both
 			// MicrosoftYaHei and MalgunGothic, the earlier entry comes first.
-			foreach (var (f, rs) in FallbackFontTable)
-				foreach (var (start, end) in rs)
-					register(start, end, f);
+			foreach (var (psName, ranges) in FallbackFontTable)
+				foreach (var (start, end) in ranges)
+					register(start, end, psName);
 
 			// Catch-all over the whole uint range, registered last so the specific script ranges
 			// above come before it.
