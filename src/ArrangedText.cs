@@ -437,7 +437,7 @@ namespace Pro.Text
                     bounds.Bottom = Math.Min(bounds.Bottom, marginBounds.Bottom);
                 }
 
-                dcToUse.PushClip(new RectangleGeometry((Rect)bounds));
+                dcToUse.PushClip(new RectangleGeometry(bounds));
             }
 
             switch (_currentStrategy)
@@ -524,7 +524,7 @@ namespace Pro.Text
 
             var strikeHandler = new LineHandler(LineHandler.LineType.Strikethrough,
                 (pen, start, end) => { _cachedLines.Add(new CachedLine(pen, start, end)); }, true);
-            var underHandler =
+            var underlineHandler =
                 new LineHandler(LineHandler.LineType.Underline, (pen, start, end) => { _cachedLines.Add(new CachedLine(pen, start, end)); }, true);
 
             _renderGroups = new List<RenderGroup>();
@@ -587,11 +587,11 @@ namespace Pro.Text
                 foreach (var character in line.Characters)
                 {
                     strikeHandler.HandleCharacter(line, character, new SolidColorBrush(character.LineColor), Vector2<double>.One);
-                    underHandler.HandleCharacter(line, character, new SolidColorBrush(character.UnderlineColor), Vector2<double>.One);
+                    underlineHandler.HandleCharacter(line, character, new SolidColorBrush(character.UnderlineColor), Vector2<double>.One);
                 }
 
                 strikeHandler.HandleLineEnd(line, Vector2<double>.One);
-                underHandler.HandleLineEnd(line, Vector2<double>.One);
+                underlineHandler.HandleLineEnd(line, Vector2<double>.One);
             }
         }
 
@@ -632,7 +632,7 @@ namespace Pro.Text
             if (geometryGroup == null)
                 return null;
 
-            var geometryRectangle = new RectangleGeometry((Rect)((Rect<double>)geometryGroup.Bounds).Pad(maxStrokeThickness * 4));
+            var geometryRectangle = new RectangleGeometry(((Rect<double>)geometryGroup.Bounds).Pad(maxStrokeThickness * 4));
             geometryRectangle.Freeze();
             geometryGroup.Freeze();
 
@@ -640,7 +640,7 @@ namespace Pro.Text
             {
                 GeometryCombineMode = GeometryCombineMode.Exclude,
                 Geometry1 =
-                    new RectangleGeometry((Rect)((Rect<double>)geometryGroup.Bounds).Pad(maxStrokeThickness * 4)),
+                    new RectangleGeometry(((Rect<double>)geometryGroup.Bounds).Pad(maxStrokeThickness * 4)),
                 Geometry2 = geometryGroup
             };
             notGeometry.Freeze();
@@ -755,7 +755,7 @@ namespace Pro.Text
             var strikeHandler = renderMode == RenderMode.UnderlineOnly
                 ? null
                 : new LineHandler(LineHandler.LineType.Strikethrough, (pen, start, end) => dc.DrawLine(pen, start, end), overrideFillBrush == null);
-            var underoverStrikeHandler = renderMode == RenderMode.NoUnderline
+            var underlineHandler = renderMode == RenderMode.NoUnderline
                 ? null
                 : new LineHandler(LineHandler.LineType.Underline, (pen, start, end) => dc.DrawLine(pen, start, end), overrideFillBrush == null);
 
@@ -778,11 +778,11 @@ namespace Pro.Text
                     }
 
                     strikeHandler?.HandleCharacter(line, character, overrideStrikeBrush ?? new SolidColorBrush(character.LineColor), currentScalar ?? Vector2<double>.One);
-                    underoverStrikeHandler?.HandleCharacter(line, character, overrideUnderlineBrush ?? new SolidColorBrush(character.UnderlineColor), currentScalar ?? Vector2<double>.One);
+                    underlineHandler?.HandleCharacter(line, character, overrideUnderlineBrush ?? new SolidColorBrush(character.UnderlineColor), currentScalar ?? Vector2<double>.One);
                 }
 
                 strikeHandler?.HandleLineEnd(line, currentScalar ?? Vector2<double>.One);
-                underoverStrikeHandler?.HandleLineEnd(line, currentScalar ?? Vector2<double>.One);
+                underlineHandler?.HandleLineEnd(line, currentScalar ?? Vector2<double>.One);
             }
 
             // Pops the scale transform left pushed by the last character.
@@ -959,28 +959,28 @@ namespace Pro.Text
 
             for (var index = range.Start; index < range.End; index++)
             {
-                var nextLine = FindLine(index);
-                if (nextLine == null)
+                var line = FindLine(index);
+                if (line == null)
                     continue;
 
-                var nextCharacter = nextLine
+                var character = line
                     .Characters
                     .FirstOrDefault(c => c.IsSelectable && (c.Index == index || (includeEndOfParagraph && c.EndOfParagraph && c.Index + 1 == index)));
 
-                if (nextLine != lastLine)
+                if (line != lastLine)
                     addRect();
 
-                if (nextCharacter != null)
+                if (character != null)
                 {
                     lineRects.Add(
                         new Rect<double>(
-                            nextCharacter.Position,
+                            character.Position,
                             new Vector2<double>(
-                                    nextCharacter.Advance.X,
-                                    nextCharacter.LineHeight * nextCharacter.CharInfo.ScriptScalar.Y)));
+                                    character.Advance.X,
+                                    character.LineHeight * character.CharInfo.ScriptScalar.Y)));
                 }
 
-                lastLine = nextLine;
+                lastLine = line;
             }
 
             addRect();
@@ -1596,7 +1596,7 @@ namespace Pro.Text
                         runSettings.Underline,
                         lineHeight,
                         false,
-                        doesConsume ? consumedCharacters + i == paragraphLength - 1 : false);
+                        doesConsume && consumedCharacters + i == paragraphLength - 1);
 
                     character.IsDecimal = isDecimal;
                     // Overflow is detected per character as soon as the line bottom exceeds the
@@ -1665,7 +1665,7 @@ namespace Pro.Text
 
                     var character = new Character(shapedChar, doesConsume, indexOffset + consumedCharacters, true, 0,
                         layoutPosition, null, Colors.Transparent, null, null, 0,
-                        false, false, lineHeight, false, doesConsume ? consumedCharacters + i == paragraphLength - 1 : false)
+                        false, false, lineHeight, false, doesConsume && consumedCharacters + i == paragraphLength - 1)
                     {
                         IsTab = true,
                         TabStopType = stopType,
@@ -1860,24 +1860,23 @@ namespace Pro.Text
                     bool firstInParagraph = true;
                     // Throws if a paragraph has no runs, because First() requires at least one.
                     RunSettings runGroupSettings = paragraph.First().Settings;
-                    var runHeight = _library.FindFont(runGroupSettings.Font).GetLineHeight(scaleCharacterSize(runGroupSettings.CharacterSize));
-                    lineHeight = runHeight;
+                    lineHeight = _library.FindFont(runGroupSettings.Font).GetLineHeight(scaleCharacterSize(runGroupSettings.CharacterSize));
 
                     // Consecutive runs with the same run type, text features and font are shaped
                     // together, so kerning and ligatures can span run boundaries.
                     foreach (var runGroup in
                         paragraph
-                        .Select(r => (r, Font: _library.FindFont(r.Settings.Font), GetTextFeatures(r.Settings)))
-                        .ContiguousGroups((a, b) => a.r.RunType == b.r.RunType && a.Item3 == b.Item3 && a.Font == b.Font))
+                        .Select(r => (r, Font: _library.FindFont(r.Settings.Font), Features: GetTextFeatures(r.Settings)))
+                        .ContiguousGroups((a, b) => a.r.RunType == b.r.RunType && a.Features == b.Features && a.Font == b.Font))
                     {
                         if (_didOverflow && StopOnOverflow)
                             break;
 
                         var font = runGroup.First().Font;
                         var runType = runGroup.First().r.RunType;
-                        var features = runGroup.First().Item3;
+                        var features = runGroup.First().Features;
 
-                        // Paragraph buller handling.
+                        // Paragraph bullet handling.
                         if (firstInParagraph)
                         {
                             // A list index outside the document's list collection treats the
@@ -1907,14 +1906,14 @@ namespace Pro.Text
                                     .Select(i => NumberingProvider.GetNumberString(getLevelValue(i), levelSettings.NumberingScheme))
                                     .ToArray();
 
-                                using (var shapedDelimiter = new ShapedTextRun(font, fallbackFontProvider,
+                                using (var shapedBulletText = new ShapedTextRun(font, fallbackFontProvider,
                                     string.Format(levelSettings.NumberingFormat, numbers) + (levelSettings.Follow == FollowType.Space ? " " : string.Empty), GetTextFeatures(null)))
                                 {
                                     // The bullet uses the first run's settings scaled by
                                     // BulletScalar and consumes no document characters.
-                                    var shapedBullet = shapeRun(shapedDelimiter, _ => (0, runGroupSettings, null), paragraphSettings.BulletScalar).ToArray();
+                                    var shapedBullet = shapeRun(shapedBulletText, _ => (0, runGroupSettings, null), paragraphSettings.BulletScalar).ToArray();
                                     commitShaping(
-                                        shapedDelimiter.Text,
+                                        shapedBulletText.Text,
                                         shapedBullet,
                                         false,
                                         _ => runGroupSettings,
@@ -2029,9 +2028,9 @@ namespace Pro.Text
                                 var compositionRunSettings = runGroup.Last().r.Settings;
                                 using (var shapedComposition = new ShapedTextRun(font, fallbackFontProvider, compositionRunSettings.CapitalizationType.CapitalizeText(_compositionString), features))
                                 {
-                                    var compositionCharacter = shapeRun(shapedComposition, _ => (0, compositionRunSettings, null), 1).ToArray();
+                                    var compositionCharacters = shapeRun(shapedComposition, _ => (0, compositionRunSettings, null), 1).ToArray();
                                     commitShaping(shapedComposition.Text,
-                                        compositionCharacter,
+                                        compositionCharacters,
                                         true,
                                         _ => compositionRunSettings,
                                         () => compositionRunSettings.Fill,
@@ -2108,9 +2107,9 @@ namespace Pro.Text
                     .Select(
                         c =>
                         {
-                            var cp0 = c.GlyphBounds;
-                            cp0.Position += c.Position;
-                            return cp0;
+                            var bounds = c.GlyphBounds;
+                            bounds.Position += c.Position;
+                            return bounds;
                         })
                     .GetBoundingBox();
                 foreach (var character in group)
@@ -2162,9 +2161,9 @@ namespace Pro.Text
         private static double GetCharactersWidth(IEnumerable<Character> characters, double characterSpacing)
         {
             double finalWidth = 0;
-            foreach (var f in characters)
+            foreach (var character in characters)
             {
-                var currentChar = f.CharInfo;
+                var currentChar = character.CharInfo;
                 finalWidth += currentChar.Advance.X + characterSpacing;
             }
 
