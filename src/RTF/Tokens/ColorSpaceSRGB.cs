@@ -3,7 +3,7 @@ namespace Pro.Text.RTF.Tokens
     /// <summary>
     /// Represents the SRGB color space.
     /// </summary>
-    public class ColorSpaceSRBG : TokenBase
+    public class ColorSpaceSRGB : TokenBase
     {
         #region Constants
 
