@@ -66,7 +66,7 @@ namespace Pro.Text
 
                 // Only the extensions in SupportedExtensions are accepted, compared without regard
                 // to case. A name with no extension passes only when allowEmptyExtension is set.
-                return (allowEmptyExtension && string.IsNullOrEmpty(extension)) || SupportedExtensions.Contains(Path.GetExtension(filename), System.StringComparer.OrdinalIgnoreCase);
+                return (allowEmptyExtension && string.IsNullOrEmpty(extension)) || SupportedExtensions.Contains(extension, System.StringComparer.OrdinalIgnoreCase);
             }
             catch (System.ArgumentException)
             {
@@ -157,11 +157,11 @@ namespace Pro.Text
                     {
                         var font = new Font(_library, fontFile, faceIndex, languageID);
 
-                        var validFont = font.IsValidFont;
+                        var keepFont = font.IsValidFont;
 
-                        if (validFont)
+                        if (keepFont)
                         {
-                            validFont = false;
+                            keepFont = false;
 
                             // Keep looping as long as there are unchecked faces
                             faceCount = System.Math.Max(faceCount, font.FaceCount);
@@ -177,7 +177,7 @@ namespace Pro.Text
                                 else
                                 {
                                     // Don't dispose of the font since it's being added to the map.
-                                    validFont = true;
+                                    keepFont = true;
 
                                     _fontMap.Add(font.Info, font);
                                 }
@@ -185,7 +185,7 @@ namespace Pro.Text
                         }
 
                         // If no valid face was found, dispose of the unused font.
-                        if (!validFont)
+                        if (!keepFont)
                             font.Dispose();
                     }
                 }
@@ -193,7 +193,7 @@ namespace Pro.Text
 
             // System fonts load before the font-sync files. Because duplicates are ignored, a
             // system copy takes priority over a synced one with the same FontInfo.
-            loadFonts(getSystemFontFiles(new[] { ((RegistryKey)Registry.LocalMachine.OpenSubKey(FontRegKey), SystemWideFontPath), ((RegistryKey)Registry.CurrentUser.OpenSubKey(FontRegKey), LocalUserFontPath) }));
+            loadFonts(getSystemFontFiles(new[] { (Registry.LocalMachine.OpenSubKey(FontRegKey), SystemWideFontPath), (Registry.CurrentUser.OpenSubKey(FontRegKey), LocalUserFontPath) }));
             loadFonts(getAdobeCCFontFiles());
 
             // Fonts are sorted by display name before grouping, so each group keeps that order,

@@ -2,7 +2,6 @@ using Pro.Common.Cache;
 using Pro.Common.Components;
 using Pro.Common.Mathematics;
 using System.Windows.Media;
-using Point = System.Windows.Point;
 
 namespace Pro.Text
 {
@@ -61,10 +60,10 @@ namespace Pro.Text
                     glyphInfo.GetPoint(c, i, out var v0, out var v1, out var v2);
                     // Each entry adds a cubic curve that ends at v0 and uses v1 and v2 as its
                     // control points.
-                    figure.Segments.Add(new BezierSegment((Point)Transform(v1), (Point)Transform(v2), (Point)Transform(v0), true));
+                    figure.Segments.Add(new BezierSegment(Transform(v1), Transform(v2), Transform(v0), true));
                     // StartPoint is overwritten on every pass, so it ends up as the last point's
                     // end. That closes the figure onto the first curve's start.
-                    figure.StartPoint = (Point)Transform(v0);
+                    figure.StartPoint = Transform(v0);
                 }
 
                 figures[c] = figure;
