@@ -61,7 +61,7 @@ namespace Pro.Text
 
             string prevWord = string.Empty;
 
-            return FindWord(text, (word, isFirstOrLast) =>
+            return ReplaceWords(text, (word, isFirstOrLast) =>
             {
                 // prevWord holds the last word after rewriting; a word after one ending in ':' is
                 // capitalised even if it is a short joining word.
@@ -120,7 +120,7 @@ namespace Pro.Text
             });
         }
 
-        private static string FindWord(string text, Func<string, bool, string> handleWordCallback)
+        private static string ReplaceWords(string text, Func<string, bool, string> handleWordCallback)
         {
             bool isFirstOrLast = true;
             int startIndex = -1;

@@ -90,11 +90,11 @@ namespace Pro.Text
             }
 
             var codepoint = *codepoints;
-            var font = _registeredFonts.Where(d => codepoint >= d.RangeStart && codepoint <= d.RangeEnd)
+            var fontData = _registeredFonts.Where(d => codepoint >= d.RangeStart && codepoint <= d.RangeEnd)
                                        .Skip(attemptCount)
                                        .FirstOrDefault();
 
-            return (font != null) ? font.Font.Handle : IntPtr.Zero;
+            return (fontData != null) ? fontData.Font.Handle : IntPtr.Zero;
         }
 
         /// <summary>

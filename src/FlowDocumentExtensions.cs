@@ -28,51 +28,51 @@ namespace Pro.Text
                 foreach (var range in ranges)
                 {
                     var maxSubtextIndex = (offset + subText.Length) - 1;
-                    var indexOffset = utf32IndexOffset(range.Start);
-                    var offsetEnd = utf32IndexOffset(range.End);
-                    var rangeStart = (range.Start - offset) + indexOffset;
-                    var rangeEnd = (range.End - offset) + offsetEnd;
-                    var cachedRangeStart = MathHelper.Clamp(rangeStart, 0, maxSubtextIndex);
-                    var cachedRangeEnd = MathHelper.Clamp(rangeEnd, 0, maxSubtextIndex);
+                    var startIndexOffset = utf32IndexOffset(range.Start);
+                    var endIndexOffset = utf32IndexOffset(range.End);
+                    var rangeStart = (range.Start - offset) + startIndexOffset;
+                    var rangeEnd = (range.End - offset) + endIndexOffset;
+                    var clampedRangeStart = MathHelper.Clamp(rangeStart, 0, maxSubtextIndex);
+                    var clampedRangeEnd = MathHelper.Clamp(rangeEnd, 0, maxSubtextIndex);
                     // Ranges that fall wholly outside subText are skipped.
                     if ((rangeStart <= maxSubtextIndex) && (rangeEnd >= 0))
                     {
                         var subtextOffset = 0;
-                        var context = document.ContentStart;
-                        while (context != null)
+                        var pointer = document.ContentStart;
+                        while (pointer != null)
                         {
                             //  Starting at the beginning of the content...
-                            if (context.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
+                            if (pointer.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
                             {
                                 //  ... if a run of text is found ...
-                                var subtext = context.GetTextInRun(LogicalDirection.Forward);
+                                var runText = pointer.GetTextInRun(LogicalDirection.Forward);
                                 // Runs are searched for in order through what remains of
                                 // completeText, so repeated text matches its next occurrence and
                                 // not an earlier one.
-                                var textIndex = completeText.Substring(offset + subtextOffset).IndexOf(subtext);
+                                var textIndex = completeText.Substring(offset + subtextOffset).IndexOf(runText);
                                 //  ... and it's found within the remaining text...
                                 if (textIndex >= 0)
                                 {
                                     textIndex += offset + subtextOffset;
-                                    rangeStart = (range.Start - textIndex) + indexOffset;
-                                    rangeEnd = (range.End - textIndex) + offsetEnd;
-                                    var maxIndexOfSubtext = (subtext.Length - 1);
+                                    rangeStart = (range.Start - textIndex) + startIndexOffset;
+                                    rangeEnd = (range.End - textIndex) + endIndexOffset;
+                                    var maxRunTextIndex = (runText.Length - 1);
                                     // Only the part of the range inside this run is kept, so a
                                     // range spanning several runs yields one TextRange per run.
-                                    if ((rangeStart <= maxIndexOfSubtext) && (rangeEnd >= 0))
+                                    if ((rangeStart <= maxRunTextIndex) && (rangeEnd >= 0))
                                     {
-                                        cachedRangeStart = MathHelper.Clamp(rangeStart, 0, maxIndexOfSubtext);
-                                        cachedRangeEnd = MathHelper.Clamp(rangeEnd, 0, maxIndexOfSubtext);
-                                        var textRangeStart = context.GetPositionAtOffset(cachedRangeStart);
-                                        var textRangeEnd = textRangeStart.GetPositionAtOffset((cachedRangeEnd - cachedRangeStart) + 1);
+                                        clampedRangeStart = MathHelper.Clamp(rangeStart, 0, maxRunTextIndex);
+                                        clampedRangeEnd = MathHelper.Clamp(rangeEnd, 0, maxRunTextIndex);
+                                        var textRangeStart = pointer.GetPositionAtOffset(clampedRangeStart);
+                                        var textRangeEnd = textRangeStart.GetPositionAtOffset((clampedRangeEnd - clampedRangeStart) + 1);
                                         textRanges.Add(new TextRange(textRangeStart, textRangeEnd));
                                     }
                                     // Only runs found in the text advance the search position,
                                     // to the end of the find; runs not found leave it unchanged.
-                                    subtextOffset = textIndex - offset + subtext.Length;
+                                    subtextOffset = textIndex - offset + runText.Length;
                                 }
                             }
-                            context = context.GetNextContextPosition(LogicalDirection.Forward);
+                            pointer = pointer.GetNextContextPosition(LogicalDirection.Forward);
                         }
                     }
                 }

@@ -68,11 +68,11 @@ namespace Pro.Text
 		{
 			// The cast is safe because the base Equals calls OnEquals only after TextFillType has
 			// matched.
-			var in_other = (GradientTextFill)other;
-			return (StartColor == in_other.StartColor) &&
-			       (EndColor == in_other.EndColor) &&
-			       (Angle == in_other.Angle) &&
-			       (StretchToDocumentBounds == in_other.StretchToDocumentBounds);
+			var otherFill = (GradientTextFill)other;
+			return (StartColor == otherFill.StartColor) &&
+			       (EndColor == otherFill.EndColor) &&
+			       (Angle == otherFill.Angle) &&
+			       (StretchToDocumentBounds == otherFill.StretchToDocumentBounds);
 		}
 
         #endregion Object Overrides

@@ -187,15 +187,15 @@ namespace Pro.Text
 						// This is true only when a stack exists and is not already recording. A
 						// change made inside another setter's commit joins that commit instead of
 						// opening its own. With no stack it is false.
-						bool updateInProgress = UndoStack?.IsRecording == false;
-						if (updateInProgress)
+						bool opensCommit = UndoStack?.IsRecording == false;
+						if (opensCommit)
 						{
 							UndoStack.BeginCommit(new TaggedUndoAction<UndoActionTypes>(UndoActionTypes.ListNumberingFormat));
 						}
 						// update our display as well
 						UpdatePrefixAndSuffix();
 						UpdateBullet();
-						if (updateInProgress)
+						if (opensCommit)
 						{
 							UndoStack.Commit(this, nameof(NumberingFormat), o, n);
 							UndoStack.EndCommit();

@@ -86,10 +86,10 @@ namespace Pro.Text
 
 		public LevelSettingsCollection Clone()
 		{
-			var ret = new LevelSettingsCollection();
+			var clone = new LevelSettingsCollection();
 			// The copy starts with no UndoStack and no LevelSettingsChanged subscribers.
-			this.CloneItems().ToArray().ForEach(ret.OnAddLevel);
-			return ret;
+			this.CloneItems().ToArray().ForEach(clone.OnAddLevel);
+			return clone;
 		}
 
 		#endregion

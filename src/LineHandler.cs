@@ -172,12 +172,12 @@ namespace Pro.Text
 			// Points are divided by the current scalar so that the scaled drawing lands in place.
 			// For example, X = 120 with scalar (2, 2) is drawn at 60. The pen thickness is divided
 			// by the Y scalar the same way.
-			var point0 = new Vector2<double>(start.Position.X                      , y)                   .ComponentwiseQuotient(currentScalar);
-			var point1 = new Vector2<double>(end.Position.X + end.CharInfo.Advance.X, y)                   .ComponentwiseQuotient(currentScalar);
+			var lineStart = new Vector2<double>(start.Position.X                      , y)                   .ComponentwiseQuotient(currentScalar);
+			var lineEnd   = new Vector2<double>(end.Position.X + end.CharInfo.Advance.X, y)                   .ComponentwiseQuotient(currentScalar);
 			
 			// render the line, unless it ends on whitespace; the fields are reset either way
 			if (!_lastHardCharacter.IsWhitespace)
-				_drawLine?.Invoke(new Pen(_lineBrush, GetThickness(start) / currentScalar.Y), point0, point1);
+				_drawLine?.Invoke(new Pen(_lineBrush, GetThickness(start) / currentScalar.Y), lineStart, lineEnd);
 
 			// reset fields
 			_lineBrush          = default;
