@@ -46,8 +46,7 @@ namespace Pro.Text
 		/// </summary>
 		public ListSettings AddList(ListPreset preset)
 		{
-			int settingsIndex;
-			return AddList (preset, out settingsIndex);
+			return AddList(preset, out _);
 		}
 
 
